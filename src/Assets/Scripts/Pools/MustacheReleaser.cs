@@ -1,0 +1,17 @@
+using UnityEngine;
+
+public class MustacheReleaser : MonoBehaviour {
+
+  //
+  // PoolObject
+  //
+
+  public GameObject owner;
+
+  protected void DeadCharacterFinishedBlinking(GameObject deadCharacter) {
+    if (deadCharacter == owner) {
+      owner = null;
+      MustacheManager.Instance.SendMessage("OnMustacheReleased", gameObject);
+    }
+  }
+}
