@@ -203,7 +203,7 @@ public class PlayerCombatLogic : MonoBehaviour
 		{
 			SAB2_Object target = currentTarget.GetComponent<SAB2_Object>();
 			
-			if(target == null || target.objectState != SAB2_Object.ObjectStates.Idle)
+			if(target == null || target.objectState != SAB2_Object.ObjectStates.idle)
 			{
 				Debug.Log("ERROR TARGET IS NOT IDLE ANYMORE");
 				SendMessage("OnAimedObjectLost");

@@ -7,6 +7,7 @@ public class MovelistManager : MonoBehaviour {
 
 	public enum MoveTypes {
 
+		none,
 		attackOne,
 		attackTwo,
 		attackThree,

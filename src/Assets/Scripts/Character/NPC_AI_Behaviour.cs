@@ -288,7 +288,7 @@ public class NPC_AI_Behaviour : MonoBehaviour
     {
         if (character.IsDead || character.IsPianist || character.IsGirl)
             return;
-        if (gameManager.GameState == SAB2_GameManager.GameStates.PauseMenu && (startAITarget == NPCsWaves.AiTarget.Player || startAITarget == NPCsWaves.AiTarget.Girl || startAITarget == NPCsWaves.AiTarget.Pianist || character.characterClass == Character.CharacterClasses.Sudist || character.characterClass == Character.CharacterClasses.Nordist))
+        if (gameManager.GameState == SAB2_GameManager.GameStates.WaitStart && (startAITarget == NPCsWaves.AiTarget.Player || startAITarget == NPCsWaves.AiTarget.Girl || startAITarget == NPCsWaves.AiTarget.Pianist || character.characterClass == Character.CharacterClasses.Sudist || character.characterClass == Character.CharacterClasses.Nordist))
             return;
 
 
@@ -452,7 +452,7 @@ public class NPC_AI_Behaviour : MonoBehaviour
             TakeAIDecision();
         }
 
-        if (CurrentTarget != null && gameManager.GameState != SAB2_GameManager.GameStates.PauseMenu)
+        if (CurrentTarget != null && gameManager.GameState != SAB2_GameManager.GameStates.WaitStart)
         {
             if (currentTarget.IsHumanPlayer || (currentTarget.IsACharacter && CurrentTarget.CharacterRef.IsGirl) || (currentTarget.IsACharacter && CurrentTarget.CharacterRef.IsPianist))
                 timeWithoutTargetingPlayer = 0;

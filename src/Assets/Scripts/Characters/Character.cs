@@ -791,7 +791,7 @@ public class Character : MonoBehaviour
 
         if (hitData.moveData.moveType != MovelistManager.MoveTypes.TimeOut)
         {
-            gameObject.SendMessage("AddToRage", hitData.moveData.damage, SendMessageOptions.DontRequireReceiver);
+            gameObject.SendMessage("AddToRage", (int)hitData.moveData.damage, SendMessageOptions.DontRequireReceiver);
         }
 
         isDead = healthManager.HealthValue <= 0;

@@ -94,7 +94,7 @@ public class CheatsManager : MonoBehaviour
 		
 		if (Input.GetKeyDown(KeyCode.Keypad8))
 		{	 
-			GameObject.FindGameObjectWithTag("Player").SendMessage("UpdateRage", 90);
+			GameObject.FindGameObjectWithTag("Player").SendMessage("AddToRage", 90);
 		}
 
 		if (Input.GetKeyDown(KeyCode.T))
@@ -157,5 +157,6 @@ public class CheatsManager : MonoBehaviour
 
 	private void Update()
 	{
+		HandleCheats();
 	}
 }

@@ -1,0 +1,18 @@
+using UnityEngine;
+
+namespace DALTETEC.Core
+{
+	public static class Asserts
+	{
+		public static void Assert(bool condition)
+		{
+			Assert(condition, "Assertion failed");
+		}
+
+		public static void Assert(bool condition, string message)
+		{
+			if (!condition)
+				Debug.LogError(message);
+		}
+	}
+}

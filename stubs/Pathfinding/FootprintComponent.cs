@@ -1,0 +1,6 @@
+// Replaces the path-finding package: marks its object as an obstacle on the level's grid (read by ObstacleGridComponent.Rasterize).
+using UnityEngine;
+
+public class FootprintComponent : MonoBehaviour
+{
+}

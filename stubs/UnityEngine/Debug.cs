@@ -1,0 +1,54 @@
+// Stand-in for the Unity engine (UnityEngine): headless, nothing is drawn. Log lines go to standard output.
+using System;
+
+namespace UnityEngine
+{
+	public static class Debug
+	{
+		// Silences plain Log lines (warnings and errors still print).
+		public static bool Quiet;
+
+		public static bool isDebugBuild
+		{
+			get { return true; }
+		}
+
+		public static void Log(object message)
+		{
+			if (!Quiet)
+				Console.WriteLine(Text(message));
+		}
+
+		public static void LogWarning(object message)
+		{
+			Console.WriteLine("WARNING: " + Text(message));
+		}
+
+		public static void LogError(object message)
+		{
+			Engine.ErrorCount++;
+			Console.WriteLine("ERROR: " + Text(message));
+		}
+
+		static string Text(object message)
+		{
+			return message == null ? "Null" : message.ToString();
+		}
+
+		public static void DrawRay(Vector3 start, Vector3 dir)
+		{
+		}
+
+		public static void DrawRay(Vector3 start, Vector3 dir, Color color)
+		{
+		}
+
+		public static void DrawLine(Vector3 start, Vector3 end)
+		{
+		}
+
+		public static void DrawLine(Vector3 start, Vector3 end, Color color)
+		{
+		}
+	}
+}

@@ -1,0 +1,94 @@
+// Stand-in for the Unity engine (UnityEngine): headless, nothing is drawn. Preferences kept in a small text file.
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+
+namespace UnityEngine
+{
+	public static class PlayerPrefs
+	{
+		static string filePath = "playerprefs.txt";
+		static Dictionary<string, string> values;
+
+		// One "key<TAB>value" line per entry; read on first use, written on every change.
+		public static string FilePath
+		{
+			get { return filePath; }
+			set { filePath = value; values = null; }
+		}
+
+		static Dictionary<string, string> Values
+		{
+			get
+			{
+				if (values == null)
+				{
+					values = new Dictionary<string, string>();
+					if (File.Exists(filePath))
+					{
+						foreach (string line in File.ReadAllLines(filePath))
+						{
+							int tab = line.IndexOf('\t');
+							if (tab > 0)
+								values[line.Substring(0, tab)] = line.Substring(tab + 1);
+						}
+					}
+				}
+				return values;
+			}
+		}
+
+		public static int GetInt(string key) { return GetInt(key, 0); }
+		public static float GetFloat(string key) { return GetFloat(key, 0f); }
+		public static string GetString(string key) { return GetString(key, ""); }
+
+		public static int GetInt(string key, int defaultValue)
+		{
+			int v;
+			string s;
+			return Values.TryGetValue(key, out s) && int.TryParse(s, NumberStyles.Integer, CultureInfo.InvariantCulture, out v) ? v : defaultValue;
+		}
+
+		public static float GetFloat(string key, float defaultValue)
+		{
+			float v;
+			string s;
+			return Values.TryGetValue(key, out s) && float.TryParse(s, NumberStyles.Float, CultureInfo.InvariantCulture, out v) ? v : defaultValue;
+		}
+
+		public static string GetString(string key, string defaultValue)
+		{
+			string s;
+			return Values.TryGetValue(key, out s) ? s : defaultValue;
+		}
+
+		public static void SetInt(string key, int value) { Set(key, value.ToString(CultureInfo.InvariantCulture)); }
+		public static void SetFloat(string key, float value) { Set(key, value.ToString("R", CultureInfo.InvariantCulture)); }
+		public static void SetString(string key, string value) { Set(key, value); }
+
+		public static bool HasKey(string key)
+		{
+			return Values.ContainsKey(key);
+		}
+
+		public static void DeleteAll()
+		{
+			Values.Clear();
+			Save();
+		}
+
+		static void Set(string key, string value)
+		{
+			Values[key] = value;
+			Save();
+		}
+
+		public static void Save()
+		{
+			List<string> lines = new List<string>();
+			foreach (KeyValuePair<string, string> p in Values)
+				lines.Add(p.Key + "\t" + p.Value);
+			File.WriteAllLines(filePath, lines);
+		}
+	}
+}
