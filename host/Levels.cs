@@ -22,6 +22,7 @@ public static class Levels
 	public static void Build(string level)
 	{
 		int n = int.Parse(level.Substring(6));
+		Animation.DefaultClipLength = 0.5f;
 		Transform scene = Make("Level").transform;
 
 		Marker("Wall_left", scene, new Vector3(LeftX, 0, -4), n == 3 || n == 2 ? "Wall_left_solid" : null);
@@ -62,28 +63,28 @@ public static class Levels
 	{
 		GameObject pools = Make("Pools", scene);
 		Add<HatManager>(pools, h => {
-			h.HatPrefabPlayer = HatPrefab("HatPlayer", Character.CharacterClasses.Player); h.NumHatsPlayer = 1;
-			h.HatPrefabCowboy = HatPrefab("HatCowboy", Character.CharacterClasses.Cowboy); h.NumHatsCowboy = 10;
-			h.HatPrefabBandit = HatPrefab("HatBandit", Character.CharacterClasses.Bandit); h.NumHatsBandit = 6;
-			h.HatPrefabInmate = HatPrefab("HatInmate", Character.CharacterClasses.Inmate); h.NumHatsInmate = 10;
-			h.HatPrefabMexican = HatPrefab("HatMexican", Character.CharacterClasses.Mexican); h.NumHatsMexican = 8;
-			h.HatPrefabBigMexican = HatPrefab("HatBigMexican", Character.CharacterClasses.BigMexican); h.NumHatsBigMexican = 4;
-			h.HatPrefabIndian = HatPrefab("HatIndian", Character.CharacterClasses.Indian); h.NumHatsIndian = 10;
-			h.HatPrefabSudist = HatPrefab("HatSudist", Character.CharacterClasses.Sudist); h.NumHatsSudist = 8;
-			h.HatPrefabNordist = HatPrefab("HatNordist", Character.CharacterClasses.Nordist); h.NumHatsNordist = 8;
-			h.HatPrefabGirl = HatPrefab("HatGirl", Character.CharacterClasses.Girl); h.NumHatsGirl = 2;
-			h.HatPrefabPianist = HatPrefab("HatPianist", Character.CharacterClasses.Pianist); h.NumHatsPianist = 1;
-			h.HatPrefabBossJailer = HatPrefab("HatBossJailer", Character.CharacterClasses.BossJailer); h.NumHatsBossJailer = 1;
-			h.HatPrefabBossIndian = HatPrefab("HatBossIndian", Character.CharacterClasses.BossIndian); h.NumHatsBossIndian = 1;
-			h.HatPrefabBossFinal = HatPrefab("HatBossFinal", Character.CharacterClasses.BossFinal); h.NumHatsBossFinal = 1;
+			h.HatPrefabPlayer = HatPrefab("HatPlayer"); h.NumHatsPlayer = 1;
+			h.HatPrefabCowboy = HatPrefab("HatCowboy"); h.NumHatsCowboy = 10;
+			h.HatPrefabBandit = HatPrefab("HatBandit"); h.NumHatsBandit = 6;
+			h.HatPrefabInmate = HatPrefab("HatInmate"); h.NumHatsInmate = 10;
+			h.HatPrefabMexican = HatPrefab("HatMexican"); h.NumHatsMexican = 8;
+			h.HatPrefabBigMexican = HatPrefab("HatBigMexican"); h.NumHatsBigMexican = 4;
+			h.HatPrefabIndian = HatPrefab("HatIndian"); h.NumHatsIndian = 10;
+			h.HatPrefabSudist = HatPrefab("HatSudist"); h.NumHatsSudist = 8;
+			h.HatPrefabNordist = HatPrefab("HatNordist"); h.NumHatsNordist = 8;
+			h.HatPrefabGirl = HatPrefab("HatGirl"); h.NumHatsGirl = 2;
+			h.HatPrefabPianist = HatPrefab("HatPianist"); h.NumHatsPianist = 1;
+			h.HatPrefabBossJailer = HatPrefab("HatBossJailer"); h.NumHatsBossJailer = 1;
+			h.HatPrefabBossIndian = HatPrefab("HatBossIndian"); h.NumHatsBossIndian = 1;
+			h.HatPrefabBossFinal = HatPrefab("HatBossFinal"); h.NumHatsBossFinal = 1;
 		});
-		Add<HairManager>(pools, h => { h.HairPrefab = Prefab("Hair", go => { Add<MeshRenderer>(go); Add<HairReleaser>(go); }); h.poolDimension = 10; });
-		Add<MustacheManager>(pools, m => { m.MustachePrefab = Prefab("Mustache", go => { Add<MeshRenderer>(go); Add<MustacheReleaser>(go); }); m.numMustaches = 10; });
+		Add<HairManager>(pools, h => { h.HairPrefab = Prefab("Hair", go => Add<MeshRenderer>(go)); h.poolDimension = 10; });
+		Add<MustacheManager>(pools, m => { m.MustachePrefab = Prefab("Mustache", go => Add<MeshRenderer>(go)); m.numMustaches = 10; });
 	}
 
-	static GameObject HatPrefab(string name, Character.CharacterClasses cls)
+	static GameObject HatPrefab(string name)
 	{
-		return Prefab(name, go => { Add<MeshRenderer>(go); Add<Hat>(go, h => h.characterType = cls); });
+		return Prefab(name, go => Add<MeshRenderer>(go));
 	}
 
 	// ---------- props ----------
@@ -135,7 +136,7 @@ public static class Levels
 				Add<SkinnedMeshRenderer>(Node(t, "enemy_boss/boss/" + mesh).gameObject);
 		}
 		if (tag == "Girl") Add<SkinnedMeshRenderer>(Node(t, "girl/girl_mesh").gameObject);
-		Transform head = Node(t, Rig[0]);
+		Transform head = Node(t, tag == "BossJailer" ? Rig[0].Replace("player/", "enemy_boss/boss/") : Rig[0]);
 		Transform hand = Node(t, Rig[2]);
 
 		Add<CharacterController>(go, c => { c.radius = 0.35f; c.height = 1.8f; c.center = new Vector3(0, 0.9f, 0); });

@@ -35,9 +35,6 @@ public class ObstacleGridComponent : MonoBehaviour
 		blocked = new bool[m_numRows * m_numCols];
 		foreach (FootprintComponent footprint in FindObjectsOfType(typeof(FootprintComponent)))
 		{
-			if (!footprint.gameObject.active)
-				continue;
-
 			Vector3 min, max;
 			Collider col = footprint.collider;
 			if (col != null)

@@ -5,7 +5,7 @@ namespace UnityEngine
 {
 	public static class Debug
 	{
-		// Silences plain Log lines (warnings and errors still print).
+		// Silences the console (the player never saw Unity's); errors are still counted.
 		public static bool Quiet;
 
 		public static bool isDebugBuild
@@ -21,13 +21,15 @@ namespace UnityEngine
 
 		public static void LogWarning(object message)
 		{
-			Console.WriteLine("WARNING: " + Text(message));
+			if (!Quiet)
+				Console.WriteLine("WARNING: " + Text(message));
 		}
 
 		public static void LogError(object message)
 		{
 			Engine.ErrorCount++;
-			Console.WriteLine("ERROR: " + Text(message));
+			if (!Quiet)
+				Console.WriteLine("ERROR: " + Text(message));
 		}
 
 		static string Text(object message)

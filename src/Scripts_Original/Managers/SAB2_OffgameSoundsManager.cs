@@ -44,7 +44,7 @@ public class SAB2_OffgameSoundsManager : MonoBehaviour
 	
 	void StopMusic()
 	{
-		musicSource.Stop();
+		SoundsManager.Instance.SendMessage("StopMusicSource");
 	}
 	
 	void PlayEndGame()
