@@ -10,7 +10,7 @@ namespace pumpkin.display
 	public class MovieClip : DisplayObjectContainer
 	{
 		// Game time a playing clip takes to reach the next frame that has a frame script.
-		public static float FrameScriptDelay = 0.25f;
+		public static float FrameScriptDelay = 0.8f;
 
 		private class FrameScript
 		{
