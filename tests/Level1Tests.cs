@@ -157,4 +157,26 @@ public class Level1Tests
 		Assert.False(foe.gameObject.active);
 		Assert.DoesNotContain(foe, Npcs.ActiveNpcs);
 	}
+
+	[Fact]
+	public void DoorEntrantWalksAroundPropsToOneGrabsItAndThrowsIt()
+	{
+		GameHost host = Play.Level1();
+		KnockOutNearest(host);
+		host.Frames(1);
+		Character entrant = Npcs.ActiveNpcs.Single(n => n.IsEntrance);
+		SAB2_Object[] props = UnityEngine.Object.FindObjectsOfType<SAB2_Object>();
+		bool grabbed = false, thrown = false;
+		for (int i = 0; i < 400 && !thrown; i++)
+		{
+			host.Frames(1);
+			grabbed |= entrant.IsGrabbingSomething;
+			thrown |= grabbed && entrant.IsThrowing;
+			Vector3 feet = entrant.transform.position + Vector3.up * 0.5f;
+			if (!grabbed)
+				Assert.DoesNotContain(props, o => o.objectState == SAB2_Object.ObjectStates.idle && o.collider.bounds.Contains(feet));
+		}
+		Assert.True(grabbed);
+		Assert.True(thrown);
+	}
 }
