@@ -251,7 +251,6 @@ public class SAB2_GameManager : MonoBehaviour {
 	void OnReset()
 	{
 		gameState = GameStates.WaitStart;
-		gameOverType = GameOverTypes.None;
 		
 		SoundsManager.Instance.SendMessage("StopMusicSource");
 		

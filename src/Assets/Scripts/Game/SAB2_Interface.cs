@@ -780,7 +780,7 @@ public class SAB2_Interface : FiniteStateMachine
 		localizationUtils.AddTranslationButton(btContinueSP, "{sp_continue}");
         
 		SetupOffgameButton(btPlaySP, OnOffgameBtnsClick, String.Empty);
-		btContinueSP.visible = playerData.GetCurrentLevel() >= 1;
+		btContinueSP.visible = playerData.GetCurrentLevel() >= 1 && playerData.GetCurrentLevel() < LevelsCount;
 		
 		mcNorronorLogo = mcStartpage.getChildByName<MovieClip>("mcNorronor");
 		if( !mcNorronorLogo.hasEventListener(MouseEvent.CLICK) )
@@ -1000,12 +1000,12 @@ public class SAB2_Interface : FiniteStateMachine
 		
 		localizationUtils.AddTranslationText(mcPopupOffgame.getChildByName<MovieClip>("mcWoodHeader").getChildByName<TextField>("tfLabel"), "{neg_reward_title}");
 		
-		if(gameManager.IsPianistLevel) {
+		if(gameManager.GameOverType == SAB2_GameManager.GameOverTypes.PianistDead) {
 			localizationUtils.AddTranslationText(tfLevelLabel, "{neg_reward_pianist}");
 			localizationUtils.AddTranslationText(tfTryAgainLabel, "{pianist_ko}");
 		}
 			
-		if(gameManager.IsGirlLevel) {
+		if(gameManager.GameOverType == SAB2_GameManager.GameOverTypes.GirlsDead) {
 			localizationUtils.AddTranslationText(tfLevelLabel, "{neg_reward_girls}");
 			localizationUtils.AddTranslationText(tfTryAgainLabel, "{both_girls_out}");
 		}
