@@ -9,6 +9,7 @@ public class GameHost
 {
 	public const float Step = 0.02f;
 	public TextWriter Output = Console.Out;
+	int frames;
 
 	// Builds the boot scene; the game starts on the first frame.
 	public GameHost(string siteLanguage = "en", int seed = 1, string dataDir = ".")
@@ -27,7 +28,7 @@ public class GameHost
 
 	public void Frames(int count)
 	{
-		for (int i = 0; i < count; i++) Engine.Step(Step);
+		for (int i = 0; i < count; i++, frames++) Engine.Step(Step);
 	}
 
 	public void Wait(float seconds) { Frames(Mathf.Max(1, Mathf.RoundToInt(seconds / Step))); }
@@ -68,7 +69,7 @@ public class GameHost
 			case "hold": Hold(Key(w[1]), Seconds(w[2])); break;
 			case "click": if (!Click(w[1])) Output.WriteLine("no visible clip named " + w[1]); break;
 			case "wait": Wait(Seconds(w[1])); break;
-			case "screen": Output.WriteLine("--- screen at " + Time.time.ToString("0.00", CultureInfo.InvariantCulture) + " s ---\n" + Screen()); break;
+			case "screen": Output.WriteLine("--- screen at " + (frames * Step).ToString("0.00", CultureInfo.InvariantCulture) + " s ---\n" + Screen()); break;
 			default: Output.WriteLine("unknown command: " + line); break;
 		}
 	}

@@ -2,8 +2,9 @@ using UnityEngine;
 
 namespace DALTETEC.Core
 {
-	// A pausable clock in seconds. It advances from the engine's frame time once per frame, on the first read in
-	// that frame, scaled by TimeMultiplier; while paused it stands still. Pauses nest (each popup pauses once and
+	// A pausable clock in seconds. It drives the engine's time scale (TimeMultiplier, or 0 while paused), so the
+	// engine's own clock (animations, movement, agents) slows and stops with it, and it advances by the engine's
+	// scaled frame time once per frame, on the first read in that frame. Pauses nest (each popup pauses once and
 	// resumes once); the level hears "OnPause" when the clock stops and "OnResume" when it runs again.
 	public class TimeSource
 	{
@@ -38,6 +39,7 @@ namespace DALTETEC.Core
 			{
 				Advance();
 				timeMultiplier = value;
+				ApplyTimeScale();
 			}
 		}
 
@@ -48,7 +50,10 @@ namespace DALTETEC.Core
 			Advance();
 			pauseCount++;
 			if (pauseCount == 1)
+			{
+				ApplyTimeScale();
 				Announce("OnPause");
+			}
 		}
 
 		public void Resume()
@@ -59,7 +64,10 @@ namespace DALTETEC.Core
 			Advance();
 			pauseCount--;
 			if (pauseCount == 0)
+			{
+				ApplyTimeScale();
 				Announce("OnResume");
+			}
 		}
 
 		protected void Advance()
@@ -68,8 +76,13 @@ namespace DALTETEC.Core
 				return;
 
 			lastFrame = Time.frameCount;
-			deltaTime = IsPaused ? 0.0f : Time.deltaTime * timeMultiplier;
+			deltaTime = IsPaused ? 0.0f : Time.deltaTime;
 			totalTime += deltaTime;
+		}
+
+		protected void ApplyTimeScale()
+		{
+			Time.timeScale = IsPaused ? 0.0f : timeMultiplier;
 		}
 
 		protected void Announce(string message)
