@@ -94,14 +94,15 @@ public static class Levels
 		Add<ObjectsManager>(objects);
 		Prop(objects.transform, "Table_1", SAB2_Object.ObjectTypes.table, new Vector3(3, 0, -3), 0.8f);
 		Prop(objects.transform, "Bottle_1", SAB2_Object.ObjectTypes.bottle, new Vector3(3, 0.9f, -3), 0.15f);
-		Prop(objects.transform, "Chair_1", SAB2_Object.ObjectTypes.chair, new Vector3(4.2f, 0, -2.5f), 0.4f);
+		Prop(objects.transform, "Chair_1", SAB2_Object.ObjectTypes.chair, new Vector3(7.5f, 0, -2.5f), 0.4f);
 		Prop(objects.transform, "Barrel_1", SAB2_Object.ObjectTypes.barrel, new Vector3(10, 0, -2), 0.5f);
 		Prop(objects.transform, "Crate_1", SAB2_Object.ObjectTypes.crate, new Vector3(9, 0, -7), 0.5f);
 		Prop(objects.transform, "Wheel_1", SAB2_Object.ObjectTypes.wheel, new Vector3(2, 0, -7.5f), 0.5f);
+		// the trigger around the trough tells the characters near it; the trough itself is on the layer thrown props crash on
 		GameObject waterpost = Make("WaterPost", scene, null, new Vector3(12, 0, 0.5f));
-		waterpost.layer = LayerMask.NameToLayer("Waterposts");
+		Add<SphereCollider>(waterpost, c => { c.isTrigger = true; c.radius = 3.5f; });
 		GameObject trough = Make("trough", waterpost.transform, null, new Vector3(12, 0, 0.5f));
-		trough.layer = waterpost.layer;
+		trough.layer = LayerMask.NameToLayer("Waterposts");
 		Add<BoxCollider>(trough, c => c.size = new Vector3(1.6f, 0.8f, 0.8f));
 		Add<WaterPost>(waterpost, w => w.splashFx = Add<ParticleSystem>(Make("splash", waterpost.transform, null, new Vector3(12, 0.5f, 0.5f))));
 	}
@@ -138,13 +139,14 @@ public static class Levels
 		if (tag == "Girl") Add<SkinnedMeshRenderer>(Node(t, "girl/girl_mesh").gameObject);
 		Transform head = Node(t, tag == "BossJailer" ? Rig[0].Replace("player/", "enemy_boss/boss/") : Rig[0]);
 		Transform hand = Node(t, Rig[2]);
+		hand.localPosition = new Vector3(0, 2f, 0);
 
 		Add<CharacterController>(go, c => { c.radius = 0.35f; c.height = 1.8f; c.center = new Vector3(0, 0.9f, 0); });
 		Add<Character>(go, c => { c.characterClass = cls; c.hatAnchorBoneTr = head; c.objectAnchorBoneTr = hand; c.grabAnchorTr = hand; });
 		Add<BaseAnimations>(go, b => b.playerAnimation = Add<Animation>(Node(t, "player").gameObject, a => a.AutoCreateClips = true));
 		if (!human) Add<NPC_AI_Behaviour>(go);
 		Add<PlayerCombatLogic>(go);
-		if (human) Add<PlayerInputs>(go, p => p.angularVelocity = new AnimationCurve(new Keyframe(0, 0), new Keyframe(180, 1)));
+		if (human) Add<PlayerInputs>(go, p => p.angularVelocity = new AnimationCurve(new Keyframe(0, 1), new Keyframe(1, 1)));
 		Add<PlayerKinematics>(go);
 		Add<AudioSource>(go);
 		Add<AudioSource>(go);
@@ -185,13 +187,17 @@ public static class Levels
 		Add<NPCsSetupper>(mgr);
 		Add<MaterialRepository>(mgr, FillMaterials);
 		for (int i = 0; i < 10; i++)
-			Body("NPC_" + i, mgr.transform, null, Character.CharacterClasses.Cowboy, new Vector3(-5 - i, 0, -20), false);
+		{
+			GameObject npc = Body("NPC_" + i, mgr.transform, null, Character.CharacterClasses.Cowboy, new Vector3(-5 - i, 0, -20), false);
+			// a kidnapper carries the girl held up in front of him (level_6): she is out a step before he reaches the exit
+			npc.GetComponent<Character>().grabAnchorTr = Make("grabAnchor", npc.transform, null, npc.transform.position + new Vector3(0, 2, 0.9f)).transform;
+		}
 		if (n == 2) Body("BossJailer", mgr.transform, "BossJailer", Character.CharacterClasses.BossJailer, new Vector3(-5, 0, -22), false);
 		if (n == 5) Body("BossIndian", mgr.transform, "BossIndian", Character.CharacterClasses.BossIndian, new Vector3(-5, 0, -22), false);
 		if (n == 7) Body("BossFinal", mgr.transform, "BossFinal", Character.CharacterClasses.BossFinal, new Vector3(-5, 0, -22), false);
 		if (n == 6)
 			for (int i = 0; i < 2; i++)
-				Body("Girl_" + i, mgr.transform, "Girl", Character.CharacterClasses.Girl, new Vector3(-8 - i, 0, -22), false);
+				Body("GirllllGO_" + i, mgr.transform, "Girl", Character.CharacterClasses.Girl, new Vector3(-8 - i, 0, -22), false);
 	}
 
 	// every public Material field of the repository gets a blank material of its name
@@ -231,5 +237,6 @@ public static class Levels
 	// ---------- each level's own pieces ----------
 	static void BuildSpecials(Transform scene, int n)
 	{
+		Specials.Build(scene, n);
 	}
 }

@@ -149,4 +149,30 @@ public class PauseTests
 		Assert.Contains("<mcIngameClass>", host.Screen());
 		Assert.Contains("btPlayTutorial", host.Screen());
 	}
+
+	// The developer keys that reach the props of levels 2 and 3: the jail door's shake and slam, the lamps' swing.
+	[Fact]
+	public void DoorAndLampCheatKeysReachTheirProps()
+	{
+		GameHost host = Play.Boot();
+		host.Press(KeyCode.Keypad9);
+		host.Press(KeyCode.Keypad0);
+		Assert.True(host.Click("btContinue"));
+		host.Wait(3);
+		Assert.True(host.Click("btPlayTutorial"));
+		host.Wait(4);
+		Animation door = GameObject.Find("jaildoor_left").animation;
+		host.Press(KeyCode.B);
+		Assert.True(door.IsPlaying("jaildoor_shake_left"));
+		host.Press(KeyCode.N);
+		Assert.True(door.IsPlaying("jaildoor_slam_left"));
+
+		host.Press(KeyCode.Keypad0);
+		Assert.True(host.Click("btContinue"));
+		host.Wait(3);
+		Assert.True(host.Click("btPlayTutorial"));
+		host.Wait(4);
+		host.Press(KeyCode.L);
+		Assert.All(Object.FindObjectsOfType<Lamp_Behaviour>(), l => Assert.True(l.animatedPart.animation.isPlaying));
+	}
 }

@@ -3,4 +3,13 @@ using UnityEngine;
 
 public class FootprintComponent : MonoBehaviour
 {
+	void OnEnable()
+	{
+		ObstacleGridComponent.FootprintsChanged();
+	}
+
+	void OnDestroy()
+	{
+		ObstacleGridComponent.FootprintsChanged();
+	}
 }

@@ -16,6 +16,9 @@ public class ObstacleGridComponent : MonoBehaviour
 	protected const float BlockedCost = 1000f;
 
 	protected bool[] blocked;
+	// set by Rasterize and whenever a footprint comes or goes: the grid is rebuilt at the next path request
+	// (a footprint destroyed this frame goes at the frame's end, and marks the grid again then)
+	protected static bool dirty;
 
 	protected static ObstacleGridComponent current;
 
@@ -32,6 +35,17 @@ public class ObstacleGridComponent : MonoBehaviour
 
 	public void Rasterize()
 	{
+		dirty = true;
+	}
+
+	internal static void FootprintsChanged()
+	{
+		dirty = true;
+	}
+
+	protected void Build()
+	{
+		dirty = false;
 		blocked = new bool[m_numRows * m_numCols];
 		foreach (FootprintComponent footprint in FindObjectsOfType(typeof(FootprintComponent)))
 		{
@@ -62,8 +76,8 @@ public class ObstacleGridComponent : MonoBehaviour
 	// waypoints on the ground plane from 'from' (excluded) to 'to' (the last one), around the blocked cells
 	internal List<Vector3> FindPath(Vector3 from, Vector3 to)
 	{
-		if (blocked == null)
-			Rasterize();
+		if (blocked == null || dirty)
+			Build();
 		from.y = 0;
 		to.y = 0;
 

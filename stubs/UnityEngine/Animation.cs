@@ -150,9 +150,11 @@ namespace UnityEngine
 			return states[name];
 		}
 
-		// Idle, run and loop clips of the rigs cycle; "...ToIdle" and "GirlGrabbed" are one-shot clips.
+		// Idle, run and loop clips of the rigs cycle; "...ToIdle", "...ToLoop" and "GirlGrabbed" are one-shot clips.
 		static bool LoopsByName(string name)
 		{
+			if (name.EndsWith("ToLoop"))
+				return false;
 			if (name.EndsWith("Idle"))
 				return !name.EndsWith("ToIdle");
 			return name == "Grabbed" || name.EndsWith("Loop") || name.EndsWith("Run") || name.EndsWith("Running") || name.EndsWith("Walk");

@@ -76,7 +76,7 @@ public class JailDoor_Behaviour : MonoBehaviour
     {
         PlayAnimations(JailDoorEvent.Slam);
 
-        gameObject.SendMessage("OnCrashed");            // annuncia al padre il crasha
+        gameObject.SendMessageUpwards("OnCrashed", SendMessageOptions.DontRequireReceiver);            // annuncia al padre il crasha
     }
 
     /// <summary>

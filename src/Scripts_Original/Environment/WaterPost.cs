@@ -1,12 +1,11 @@
 using UnityEngine;
 
-// A water trough. Every character that comes within its radius (on the ground plane) has it as its
-// closerWaterPost, and loses it on leaving; a character thrown or knocked toward it jumps in (Character).
-// The trough's solid part is a child BoxCollider.
+// A water trough. Its trigger collider (on this object) marks the area around it: a character inside has it as
+// its closerWaterPost, and loses it on leaving; a character thrown or knocked toward it jumps in (Character).
+// The trough's solid part is a child BoxCollider on the "Waterposts" layer, where thrown objects crash.
 public class WaterPost : MonoBehaviour {
 	
 	public ParticleSystem splashFx;
-	public float radius = 4.0f;
 	
 	public Vector3 Center
 	{
@@ -17,33 +16,21 @@ public class WaterPost : MonoBehaviour {
 	}
 	
 	
-	protected float GroundDistance(Character character)
+	void OnTriggerEnter(Collider other)
 	{
-		Vector3 toCharacter = character.transform.position - Center;
-		toCharacter.y = 0;
-		return toCharacter.magnitude;
+		Character character = other.GetComponent<Character>();
+		if (character != null)
+		{
+			character.closerWaterPost = this;
+		}
 	}
 	
-	void Update()
+	void OnTriggerExit(Collider other)
 	{
-		foreach (Character character in FindObjectsOfType<Character>())
+		Character character = other.GetComponent<Character>();
+		if (character != null && character.closerWaterPost == this)
 		{
-			float distance = GroundDistance(character);
-			
-			if (distance < radius)
-			{
-				// the closer trough wins
-				if (character.closerWaterPost == null || 
-				    character.closerWaterPost == this || 
-				    distance < character.closerWaterPost.GroundDistance(character))
-				{
-					character.closerWaterPost = this;
-				}
-			}
-			else if (character.closerWaterPost == this)
-			{
-				character.closerWaterPost = null;
-			}
+			character.closerWaterPost = null;
 		}
 	}
 }

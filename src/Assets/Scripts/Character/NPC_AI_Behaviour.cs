@@ -288,7 +288,7 @@ public class NPC_AI_Behaviour : MonoBehaviour
     {
         if (character.IsDead || character.IsPianist || character.IsGirl)
             return;
-        if (gameManager.GameState == SAB2_GameManager.GameStates.WaitStart && (startAITarget == NPCsWaves.AiTarget.Player || startAITarget == NPCsWaves.AiTarget.Girl || startAITarget == NPCsWaves.AiTarget.Pianist || character.characterClass == Character.CharacterClasses.Sudist || character.characterClass == Character.CharacterClasses.Nordist))
+        if (gameManager.GameState == SAB2_GameManager.GameStates.WaitStart && (startAITarget == NPCsWaves.AiTarget.None || startAITarget == NPCsWaves.AiTarget.Player || startAITarget == NPCsWaves.AiTarget.Girl || startAITarget == NPCsWaves.AiTarget.Pianist || character.characterClass == Character.CharacterClasses.Sudist || character.characterClass == Character.CharacterClasses.Nordist))
             return;
 
 
@@ -1133,6 +1133,7 @@ public class NPC_AI_Behaviour : MonoBehaviour
             {
                 case Character.CharacterClasses.BossJailer:
                     npcAIComp.transform.position = new Vector3(6.887959f, 0, 6.186124f);
+                    LevelRoot.Instance.BroadcastMessage("OnDoorSlam", SendMessageOptions.DontRequireReceiver);
                     navigationAgentComp.MoveToGameObject(GameObject.Find("entranceDoor_target_boss"), 0.5f);
                     break;
                 case Character.CharacterClasses.BossIndian:

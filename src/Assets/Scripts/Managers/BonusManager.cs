@@ -18,7 +18,7 @@ public class BonusManager : MonoBehaviour {
 		
 		GameObject bonusObj = new GameObject("Bonus_" + type);
 		bonusObj.transform.parent = LevelRoot.Instance.transform;
-		bonusObj.transform.position = position;
+		bonusObj.transform.position = new Vector3(position.x, 0, position.z);
 		
 		bonuses.Add(new Bonus.BonusObject(type, bonusObj));
 	}

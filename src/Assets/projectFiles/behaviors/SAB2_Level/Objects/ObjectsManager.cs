@@ -172,7 +172,7 @@ public class ObjectsManager : MonoBehaviour {
 		levelObjects = new List<SAB2_Object>();
 		levelBottles = new List<SAB2_Object>();
 		foreach (Transform childTr in this.transform) {
-			if(!childTr.gameObject.active){
+			if(!childTr.gameObject.active || childTr.GetComponent<SAB2_Object>() == null){
 				continue;
 			}
 			
