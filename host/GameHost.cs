@@ -8,7 +8,6 @@ using DALTETEC.Core;
 public class GameHost
 {
 	public const float Step = 0.02f;
-	public TextWriter Output = Console.Out;
 	int frames;
 
 	// Builds the boot scene; the game starts on the first frame.
@@ -67,10 +66,10 @@ public class GameHost
 		{
 			case "press": Press(Key(w[1])); break;
 			case "hold": Hold(Key(w[1]), Seconds(w[2])); break;
-			case "click": if (!Click(w[1])) Output.WriteLine("no visible clip named " + w[1]); break;
+			case "click": if (!Click(w[1])) Console.WriteLine("no visible clip named " + w[1]); break;
 			case "wait": Wait(Seconds(w[1])); break;
-			case "screen": Output.WriteLine("--- screen at " + (frames * Step).ToString("0.00", CultureInfo.InvariantCulture) + " s ---\n" + Screen()); break;
-			default: Output.WriteLine("unknown command: " + line); break;
+			case "screen": Console.WriteLine("--- screen at " + (frames * Step).ToString("0.00", CultureInfo.InvariantCulture) + " s ---\n" + Screen()); break;
+			default: Console.WriteLine("unknown command: " + line); break;
 		}
 	}
 
@@ -99,7 +98,8 @@ public class GameHost
 		while ((line = Console.In.ReadLine()) != null)
 		{
 			Console.WriteLine("> " + line.Trim());
-			host.Run(line);
+			try { host.Run(line); }
+			catch (Exception e) when (e is ArgumentException || e is FormatException || e is IndexOutOfRangeException) { Console.WriteLine("bad command: " + line.Trim()); }
 		}
 	}
 }

@@ -1,6 +1,5 @@
 // The start: the level scenes level_1 ... level_7, built as their Unity scenes held them (blank art).
 using System;
-using System.Collections.Generic;
 using UnityEngine;
 using DALTETEC.Core;
 using static Scenes;
@@ -43,12 +42,12 @@ public static class Levels
 		GameObject grid = Make("PathGrid", scene, "PathGrid");
 		Add<ObstacleGridComponent>(grid, g => { g.m_origin = new Vector3(LeftX - 2, 0, BottomZ - 1); g.m_numCols = 40; g.m_numRows = 36; g.m_cellSize = 0.5f; });
 
-		BuildPools(scene, n);
-		BuildObjects(scene, n);
+		BuildPools(scene);
+		BuildObjects(scene);
 		GameObject player = BuildPlayer(scene);
 		BuildCamera(scene, player);
 		BuildNpcs(scene, n);
-		BuildSpecials(scene, n);
+		Specials.Build(scene, n);
 	}
 
 	static GameObject Marker(string tag, Transform parent, Vector3 pos, string name = null, Vector3? box = null)
@@ -59,7 +58,7 @@ public static class Levels
 	}
 
 	// ---------- pools: hats, hair, mustaches ----------
-	static void BuildPools(Transform scene, int n)
+	static void BuildPools(Transform scene)
 	{
 		GameObject pools = Make("Pools", scene);
 		Add<HatManager>(pools, h => {
@@ -88,7 +87,7 @@ public static class Levels
 	}
 
 	// ---------- props ----------
-	static void BuildObjects(Transform scene, int n)
+	static void BuildObjects(Transform scene)
 	{
 		GameObject objects = Make("ObjectsManager", scene, "ObjectsManager");
 		Add<ObjectsManager>(objects);
@@ -232,11 +231,5 @@ public static class Levels
 		Add<InterpolateState>(cam);
 		Add<FollowCameraState>(cam);
 		Add<FinalSceneCameraState>(cam);
-	}
-
-	// ---------- each level's own pieces ----------
-	static void BuildSpecials(Transform scene, int n)
-	{
-		Specials.Build(scene, n);
 	}
 }

@@ -12,8 +12,6 @@ public static class Scenes
 		"player/Bip01/Bip01 Pelvis/Bip01 Spine/Bip01 Spine1/Bip01 Spine2/Bip01 Neck/Bip01 L Clavicle/Bip01 L UpperArm/Bip01 L Forearm/Bip01 L Hand",
 		"player/Bip01/Bip01 Pelvis/Bip01 Spine/Bip01 Spine1/Bip01 Spine2/Bip01 Neck/Bip01 R Clavicle/Bip01 R UpperArm/Bip01 R Forearm/Bip01 R Hand",
 	};
-	static readonly string[] SmallMeshes = { "braccio_sx", "braccio_dx", "corpo", "guanto_sx", "guanto_sx01", "risvolto_sx", "risvolto_sx01", "testa_player", "capelli_player", "bandana_player", "bandana_bandit" };
-	static readonly string[] BigMeshes = { "arm_sx", "arm_dx", "body", "head" };
 
 	// ---------- helpers ----------
 	public static GameObject Make(string name, Transform parent = null, string tag = null, Vector3? pos = null)

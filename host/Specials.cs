@@ -10,7 +10,7 @@ public static class Specials
 	{
 		switch (level)
 		{
-			case 2: BuildJail(scene); break;
+			case 2: BuildJail(); break;
 			case 3: BuildSaloon(scene); break;
 			case 4: BuildTrain(scene); break;
 			case 5: BuildCanyon(scene); break;
@@ -35,7 +35,7 @@ public static class Specials
 
 	// ---------- level_2, the jail: the cell block's door on the Jailer's way in ----------
 	// Its hinges and handles rattle now and then (DoorShakeTimer) until the Jailer slams it open; the crash sound is its parent's.
-	static void BuildJail(Transform scene)
+	static void BuildJail()
 	{
 		Transform objects = GameObject.FindGameObjectWithTag("ObjectsManager").transform;
 		GameObject frame = Make("JailDoorFrame", objects, null, new Vector3(6.9f, 0, 3.5f));

@@ -1,5 +1,4 @@
 // Replaces the path-finding package: plans a grid path to a point or to a moving object and hands it to the SteeringAgentComponent.
-using System.Collections.Generic;
 using UnityEngine;
 
 public class NavigationAgentComponent : MonoBehaviour
@@ -53,14 +52,7 @@ public class NavigationAgentComponent : MonoBehaviour
 		if (goalObject != null)
 			goalPosition = goalObject.transform.position;
 
-		List<Vector3> path;
-		ObstacleGridComponent grid = ObstacleGridComponent.Current;
-		if (grid != null)
-			path = grid.FindPath(transform.position, goalPosition);
-		else
-			path = new List<Vector3>() { new Vector3(goalPosition.x, 0, goalPosition.z) };
-
-		steering.Follow(path);
+		steering.Follow(ObstacleGridComponent.Current.FindPath(transform.position, goalPosition));
 		nextPlanTime = Time.time + replanInterval;
 	}
 }

@@ -22,7 +22,7 @@ public class ObstacleGridComponent : MonoBehaviour
 
 	protected static ObstacleGridComponent current;
 
-	// the grid of the loaded level (null when the level has none)
+	// the grid of the loaded level
 	internal static ObstacleGridComponent Current
 	{
 		get
@@ -49,19 +49,8 @@ public class ObstacleGridComponent : MonoBehaviour
 		blocked = new bool[m_numRows * m_numCols];
 		foreach (FootprintComponent footprint in FindObjectsOfType(typeof(FootprintComponent)))
 		{
-			Vector3 min, max;
-			Collider col = footprint.collider;
-			if (col != null)
-			{
-				min = col.bounds.min;
-				max = col.bounds.max;
-			}
-			else
-			{
-				Vector3 half = new Vector3(m_cellSize, 0, m_cellSize) * 0.5f;
-				min = footprint.transform.position - half;
-				max = footprint.transform.position + half;
-			}
+			Bounds bounds = footprint.collider.bounds;
+			Vector3 min = bounds.min, max = bounds.max;
 
 			int c0 = Mathf.Max(ColumnOf(min.x - m_margin), 0);
 			int c1 = Mathf.Min(ColumnOf(max.x + m_margin), m_numCols - 1);

@@ -12,13 +12,8 @@ public class NorronorAPIManager : MonoBehaviour
 	
 	public class HighscoreData
 	{
-		public int score;
-		public string name;
-		
 		public HighscoreData(int _score, string _name)
 		{
-			score = _score;
-			name = _name;
 		}
 	}
 	

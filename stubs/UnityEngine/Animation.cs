@@ -3,7 +3,7 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-	public enum WrapMode { Default = 0, Once = 1, Clamp = 1, Loop = 2, PingPong = 4, ClampForever = 8 }
+	public enum WrapMode { Once = 1, Loop = 2, ClampForever = 8 }
 
 	// No art exists: a clip is a name, a length in seconds and a wrap mode.
 	public class AnimationClip : Object
@@ -26,11 +26,8 @@ namespace UnityEngine
 		public float time;
 		public float speed = 1f;
 		public int layer;
-		public float weight;
 		public bool enabled;
 		public WrapMode wrapMode;
-
-		public float length { get { return clip.length; } }
 
 		// Past 1 for a clip held on its last frame; setting it seeks.
 		public float normalizedTime
@@ -51,14 +48,12 @@ namespace UnityEngine
 		internal void Halt()
 		{
 			enabled = false;
-			weight = 0f;
 			time = 0f;
 		}
 	}
 
 	// Play stops and rewinds the other states of the layer; a playing state is not rewound.
-	// Loop and PingPong clips wrap, Once (Clamp) clips stop at their end, the others hold their last frame
-	// (a state whose wrap mode is Default takes the Animation's).
+	// Loop clips wrap, Once clips stop at their end, ClampForever clips hold their last frame.
 	public class Animation : Behaviour
 	{
 		// Length of the placeholder clips made by AutoCreateClips.
@@ -68,7 +63,6 @@ namespace UnityEngine
 		public bool AutoCreateClips;
 
 		public AnimationClip clip;
-		public WrapMode wrapMode;
 
 		Dictionary<string, AnimationState> states = new Dictionary<string, AnimationState>();
 
@@ -78,8 +72,6 @@ namespace UnityEngine
 		{
 			states[newName] = new AnimationState(clip, newName, clip.wrapMode);
 		}
-
-		public int GetClipCount() { return states.Count; }
 
 		public bool isPlaying
 		{
@@ -118,7 +110,6 @@ namespace UnityEngine
 				if (s != state && s.layer == state.layer)
 					s.Halt();
 			state.enabled = true;
-			state.weight = 1f;
 			return true;
 		}
 
@@ -129,13 +120,6 @@ namespace UnityEngine
 		public void Stop()
 		{
 			foreach (AnimationState s in states.Values)
-				s.Halt();
-		}
-
-		public void Stop(string name)
-		{
-			AnimationState s;
-			if (states.TryGetValue(name, out s))
 				s.Halt();
 		}
 
@@ -170,13 +154,12 @@ namespace UnityEngine
 					continue;
 				s.time += dt * s.speed;
 				float len = s.clip.length;
-				WrapMode mode = s.wrapMode != WrapMode.Default ? s.wrapMode : wrapMode;
-				if (mode == WrapMode.Loop || mode == WrapMode.PingPong)
+				if (s.wrapMode == WrapMode.Loop)
 				{
 					if (len > 0f)
 						s.time = Mathf.Repeat(s.time, len);
 				}
-				else if (mode == WrapMode.Once && s.time >= len)
+				else if (s.wrapMode == WrapMode.Once && s.time >= len)
 					s.Halt();
 			}
 		}

@@ -4,28 +4,13 @@ namespace UnityEngine
 	public struct Keyframe
 	{
 		public float time, value;
-		float inTan, outTan;
-		internal bool hasTangents;
 
 		public Keyframe(float time, float value)
 		{
 			this.time = time;
 			this.value = value;
-			inTan = outTan = 0f;
-			hasTangents = false;
 		}
 
-		public Keyframe(float time, float value, float inTangent, float outTangent)
-		{
-			this.time = time;
-			this.value = value;
-			inTan = inTangent;
-			outTan = outTangent;
-			hasTangents = true;
-		}
-
-		public float inTangent { get { return inTan; } set { inTan = value; hasTangents = true; } }
-		public float outTangent { get { return outTan; } set { outTan = value; hasTangents = true; } }
 	}
 
 	public class AnimationCurve
@@ -34,7 +19,7 @@ namespace UnityEngine
 
 		public AnimationCurve(params Keyframe[] keys) { this.keys = keys; }
 
-		// Clamped at both ends; Hermite between keys with tangents, straight lines between keys without.
+		// Clamped at both ends; straight lines between keys.
 		public float Evaluate(float time)
 		{
 			if (keys == null || keys.Length == 0)
@@ -48,13 +33,8 @@ namespace UnityEngine
 			while (time >= keys[i + 1].time)
 				i++;
 			Keyframe k0 = keys[i], k1 = keys[i + 1];
-			float dt = k1.time - k0.time;
-			float s = (time - k0.time) / dt;
-			if (!k0.hasTangents && !k1.hasTangents)
-				return k0.value + (k1.value - k0.value) * s;
-			float s2 = s * s, s3 = s2 * s;
-			return (2f * s3 - 3f * s2 + 1f) * k0.value + (s3 - 2f * s2 + s) * dt * k0.outTangent
-				+ (-2f * s3 + 3f * s2) * k1.value + (s3 - s2) * dt * k1.inTangent;
+			float s = (time - k0.time) / (k1.time - k0.time);
+			return k0.value + (k1.value - k0.value) * s;
 		}
 	}
 }

@@ -33,11 +33,6 @@ namespace UnityEngine
 		// The load happens at the start of a later frame; progress goes 0 -> 1 meanwhile.
 		public static AsyncOperation LoadLevelAsync(string levelName)
 		{
-			if (!levels.ContainsKey(levelName))
-			{
-				Debug.LogError("Level '" + levelName + "' couldn't be loaded because it has not been added to the build settings.");
-				return null;
-			}
 			pendingLoad = new AsyncOperation();
 			pendingLevel = levelName;
 			pendingFrames = 0;
@@ -77,7 +72,7 @@ namespace UnityEngine
 		}
 	}
 
-	public class AsyncOperation : YieldInstruction
+	public class AsyncOperation
 	{
 		public bool isDone { get; internal set; }
 		public float progress { get; internal set; }

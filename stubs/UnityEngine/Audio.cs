@@ -1,7 +1,7 @@
 // Stand-in for the Unity engine (UnityEngine): headless, nothing is heard. Audio sources keep their play state.
 namespace UnityEngine
 {
-	public enum AudioRolloffMode { Logarithmic = 0, Linear = 1, Custom = 2 }
+	public enum AudioRolloffMode { Logarithmic = 0, Linear = 1 }
 
 	// No sound data exists: a clip is a name and a length in seconds (a blank clip lasts one second).
 	public class AudioClip : Object
@@ -27,10 +27,8 @@ namespace UnityEngine
 	{
 		public AudioClip clip;
 		public float volume = 1f;
-		public float pitch = 1f;
 		public bool loop;
 		public bool playOnAwake = true;
-		public bool mute;
 		public AudioRolloffMode rolloffMode = AudioRolloffMode.Logarithmic;
 		public float time;
 
@@ -44,16 +42,11 @@ namespace UnityEngine
 			playing = true;
 		}
 
-		public void PlayOneShot(AudioClip clip) { }
-		public void PlayOneShot(AudioClip clip, float volumeScale) { }
-
 		public void Stop()
 		{
 			time = 0f;
 			playing = false;
 		}
-
-		public void Pause() { playing = false; }
 
 		void OnEnable()
 		{
@@ -70,7 +63,7 @@ namespace UnityEngine
 		{
 			if (!playing)
 				return;
-			time += dt * pitch;
+			time += dt;
 			float length = clip != null ? clip.length : 1f;
 			if (time < length)
 				return;

@@ -4,7 +4,6 @@ namespace UnityEngine
 	public class Camera : Behaviour
 	{
 		public float fieldOfView = 60f;
-		public float depth;
 
 		// The first enabled camera on an active object tagged "MainCamera".
 		public static Camera main

@@ -12,7 +12,6 @@ namespace UnityEngine
 			extents = size * 0.5f;
 		}
 
-		public Vector3 size { get { return extents * 2f; } set { extents = value * 0.5f; } }
 		public Vector3 min { get { return center - extents; } }
 		public Vector3 max { get { return center + extents; } }
 
@@ -61,43 +60,13 @@ namespace UnityEngine
 
 	public class SphereCollider : Collider
 	{
-		public Vector3 center;
 		public float radius = 0.5f;
 
-		public override Bounds bounds { get { return WorldBounds(center, Vector3.one * radius); } }
+		public override Bounds bounds { get { return WorldBounds(Vector3.zero, Vector3.one * radius); } }
 	}
-
-	public class CapsuleCollider : Collider
-	{
-		public Vector3 center;
-		public float radius = 0.5f;
-		public float height = 2f;
-
-		public override Bounds bounds
-		{
-			get { return WorldBounds(center, new Vector3(radius, Mathf.Max(radius, height * 0.5f), radius)); }
-		}
-	}
-
-	// Only carried: nothing falls or bounces. A collider of an object with one takes part in triggers.
-	public class Rigidbody : Component
-	{
-		public bool isKinematic;
-		public bool useGravity = true;
-		public Vector3 velocity;
-	}
-
-	public enum CollisionFlags { None = 0, Sides = 1, Above = 2, Below = 4 }
 
 	public class ControllerColliderHit
 	{
-		public CharacterController controller;
-		public Collider collider;
-		public Vector3 point;
-		public Vector3 normal;
-		public Vector3 moveDirection;
-
-		public GameObject gameObject { get { return collider.gameObject; } }
 	}
 
 	// Moves freely (the game clamps positions itself); the ground is the plane y = 0 under the object's origin.
@@ -106,29 +75,24 @@ namespace UnityEngine
 		public Vector3 center;
 		public float radius = 0.5f;
 		public float height = 2f;
-		public float skinWidth = 0.08f;
 
 		Vector3 lastVelocity;
-		bool grounded;
 
 		public Vector3 velocity { get { return lastVelocity; } }
-		public bool isGrounded { get { return grounded; } }
 
 		public override Bounds bounds
 		{
 			get { return WorldBounds(center, new Vector3(radius, Mathf.Max(radius, height * 0.5f), radius)); }
 		}
 
-		public CollisionFlags Move(Vector3 motion)
+		public void Move(Vector3 motion)
 		{
 			Vector3 start = transform.position;
 			Vector3 end = start + motion;
 			if (motion.y <= 0f && end.y < 0f)
 				end.y = 0f;
-			grounded = motion.y <= 0f && end.y <= skinWidth;
 			transform.position = end;
 			lastVelocity = Time.deltaTime > 0f ? (end - start) / Time.deltaTime : Vector3.zero;
-			return grounded ? CollisionFlags.Below : CollisionFlags.None;
 		}
 	}
 }

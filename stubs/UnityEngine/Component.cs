@@ -1,7 +1,5 @@
 // Stand-in for the Unity engine (UnityEngine): headless, nothing is drawn. Components, behaviours and scripts.
-using System;
 using System.Collections;
-using System.Collections.Generic;
 
 namespace UnityEngine
 {
@@ -51,16 +49,12 @@ namespace UnityEngine
 		public string tag
 		{
 			get { return owner.tag; }
-			set { owner.tag = value; }
 		}
 
 		public T GetComponent<T>() where T : Component { return owner.GetComponent<T>(); }
-		public Component GetComponent(Type type) { return owner.GetComponent(type); }
-		public Component GetComponent(string type) { return owner.GetComponent(type); }
 		public T[] GetComponents<T>() where T : Component { return owner.GetComponents<T>(); }
 		public T GetComponentInChildren<T>() where T : Component { return owner.GetComponentInChildren<T>(); }
 		public T[] GetComponentsInChildren<T>() where T : Component { return owner.GetComponentsInChildren<T>(); }
-		public T[] GetComponentsInChildren<T>(bool includeInactive) where T : Component { return owner.GetComponentsInChildren<T>(includeInactive); }
 
 		public void SendMessage(string methodName) { owner.SendMessage(methodName); }
 		public void SendMessage(string methodName, object value) { owner.SendMessage(methodName, value); }
@@ -78,10 +72,6 @@ namespace UnityEngine
 		public Animation animation { get { return owner.animation; } }
 		public Renderer renderer { get { return owner.renderer; } }
 		public Collider collider { get { return owner.collider; } }
-		public Camera camera { get { return owner.camera; } }
-		public ParticleSystem particleSystem { get { return owner.particleSystem; } }
-		public AudioSource audio { get { return owner.audio; } }
-		public Rigidbody rigidbody { get { return owner.rigidbody; } }
 	}
 
 	public class Behaviour : Component
@@ -118,11 +108,6 @@ namespace UnityEngine
 				return null;
 			}
 			return Engine.StartCoroutine(this, routine);
-		}
-
-		public void StopAllCoroutines()
-		{
-			Engine.StopCoroutines(this);
 		}
 	}
 }

@@ -3,31 +3,14 @@ using System.Collections;
 
 namespace UnityEngine
 {
-	public class YieldInstruction
+	public sealed class WaitForEndOfFrame
 	{
 	}
 
-	public sealed class WaitForSeconds : YieldInstruction
-	{
-		internal readonly float seconds;
-
-		public WaitForSeconds(float seconds)
-		{
-			this.seconds = seconds;
-		}
-	}
-
-	public sealed class WaitForEndOfFrame : YieldInstruction
-	{
-	}
-
-	public sealed class Coroutine : YieldInstruction
+	public sealed class Coroutine
 	{
 		internal readonly MonoBehaviour owner;
 		internal readonly IEnumerator routine;
-		internal object wait;
-		internal int frame;
-		internal float until;
 		internal bool done;
 
 		internal Coroutine(MonoBehaviour owner, IEnumerator routine)

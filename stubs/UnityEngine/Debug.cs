@@ -5,13 +5,8 @@ namespace UnityEngine
 {
 	public static class Debug
 	{
-		// Silences the console (the player never saw Unity's); errors are still counted.
+		// Silences the console (the player never saw Unity's).
 		public static bool Quiet;
-
-		public static bool isDebugBuild
-		{
-			get { return true; }
-		}
 
 		public static void Log(object message)
 		{
@@ -19,15 +14,8 @@ namespace UnityEngine
 				Console.WriteLine(Text(message));
 		}
 
-		public static void LogWarning(object message)
-		{
-			if (!Quiet)
-				Console.WriteLine("WARNING: " + Text(message));
-		}
-
 		public static void LogError(object message)
 		{
-			Engine.ErrorCount++;
 			if (!Quiet)
 				Console.WriteLine("ERROR: " + Text(message));
 		}
@@ -37,20 +25,7 @@ namespace UnityEngine
 			return message == null ? "Null" : message.ToString();
 		}
 
-		public static void DrawRay(Vector3 start, Vector3 dir)
-		{
-		}
-
 		public static void DrawRay(Vector3 start, Vector3 dir, Color color)
 		{
-		}
-
-		public static void DrawLine(Vector3 start, Vector3 end)
-		{
-		}
-
-		public static void DrawLine(Vector3 start, Vector3 end, Color color)
-		{
-		}
-	}
+		}	}
 }

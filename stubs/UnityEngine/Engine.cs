@@ -8,27 +8,13 @@ namespace UnityEngine
 {
 	public static class Engine
 	{
-		// Script exceptions are logged and the frame goes on (Unity does); tests may ask to get them thrown.
-		public static bool ThrowOnError;
-		public static int ErrorCount;
-
-		public static int Frame
-		{
-			get { return Time.frameCount; }
-		}
-
 		internal static readonly List<GameObject> Objects = new List<GameObject>();
 		static List<GameObject> loading;
 		static readonly List<Coroutine> coroutines = new List<Coroutine>();
 		static readonly List<KeyValuePair<Object, float>> pendingDestroys = new List<KeyValuePair<Object, float>>();
 		static readonly Dictionary<(Type, string), Receivers> methodCache = new Dictionary<(Type, string), Receivers>();
 
-		internal static bool IsLoading
-		{
-			get { return loading != null; }
-		}
-
-		// One frame: Start, FixedUpdate, triggers, Update, coroutines, engine components, LateUpdate, end of frame, destroys.
+		// One frame: Start, FixedUpdate, triggers, Update, engine components, LateUpdate, coroutines (end of frame), destroys.
 		public static void Step(float dt)
 		{
 			Time.Advance(dt);
@@ -37,10 +23,9 @@ namespace UnityEngine
 			Run("FixedUpdate");
 			Physics.UpdateTriggers();
 			Run("Update");
-			ResumeCoroutines(false);
 			RunEngineUpdate(Time.deltaTime);
 			Run("LateUpdate");
-			ResumeCoroutines(true);
+			ResumeCoroutines();
 			RunDestroys();
 			Input.EndFrame();
 		}
@@ -58,7 +43,6 @@ namespace UnityEngine
 			coroutines.Clear();
 			pendingDestroys.Clear();
 			loading = null;
-			ErrorCount = 0;
 			Time.Reset();
 			Input.Reset();
 			Application.Reset();
@@ -68,20 +52,9 @@ namespace UnityEngine
 		// Builds a scene: the objects made by build get Awake and OnEnable only once it returns, like a scene load.
 		public static void Load(Action build)
 		{
-			if (loading != null)
-			{
-				build();
-				return;
-			}
 			List<GameObject> created = loading = new List<GameObject>();
-			try
-			{
-				build();
-			}
-			finally
-			{
-				loading = null;
-			}
+			build();
+			loading = null;
 			foreach (GameObject go in created)
 				go.asleep = false;
 			foreach (GameObject go in created)
@@ -234,8 +207,6 @@ namespace UnityEngine
 					}
 					catch (Exception e)
 					{
-						if (ThrowOnError)
-							throw;
 						LogException(e);
 					}
 				}
@@ -296,13 +267,12 @@ namespace UnityEngine
 			}
 			catch (Exception e)
 			{
-				if (ThrowOnError)
-					throw;
 				LogException(e);
 			}
 		}
 
-		// The exception with the script's part of its stack trace (the engine's own calls left out).
+		// Script exceptions are logged with the script's part of their stack trace (the engine's own calls left out);
+		// the frame goes on (Unity does).
 		static void LogException(Exception e)
 		{
 			string text = e.GetType().FullName + ": " + e.Message;
@@ -374,36 +344,20 @@ namespace UnityEngine
 
 		static void Advance(Coroutine co)
 		{
-			bool more = false;
 			try
 			{
-				more = co.routine.MoveNext();
+				if (!co.routine.MoveNext())
+					co.done = true;
 			}
 			catch (Exception e)
 			{
 				co.done = true;
-				if (ThrowOnError)
-					throw;
 				LogException(e);
 			}
-			if (!more)
-			{
-				co.done = true;
-				// A coroutine waiting for this one goes on at once.
-				foreach (Coroutine waiting in coroutines.ToArray())
-					if (!waiting.done && waiting.wait == co)
-						Advance(waiting);
-				return;
-			}
-			co.wait = co.routine.Current;
-			co.frame = Time.frameCount;
-			WaitForSeconds seconds = co.wait as WaitForSeconds;
-			if (seconds != null)
-				co.until = Time.time + seconds.seconds;
 		}
 
-		// After Update: null, WaitForSeconds, nested coroutines, loads. At the end of the frame: WaitForEndOfFrame.
-		static void ResumeCoroutines(bool endOfFrame)
+		// At the end of the frame: the game's coroutines only yield WaitForEndOfFrame.
+		static void ResumeCoroutines()
 		{
 			foreach (Coroutine co in coroutines.ToArray())
 			{
@@ -414,25 +368,9 @@ namespace UnityEngine
 					co.done = true;
 					continue;
 				}
-				if ((co.wait is WaitForEndOfFrame) != endOfFrame)
-					continue;
-				if (endOfFrame || Ready(co))
-					Advance(co);
+				Advance(co);
 			}
 			coroutines.RemoveAll(co => co.done);
-		}
-
-		static bool Ready(Coroutine co)
-		{
-			if (co.wait is Coroutine)
-				return ((Coroutine)co.wait).done;
-			if (co.wait is AsyncOperation)
-				return ((AsyncOperation)co.wait).isDone;
-			if (co.frame >= Time.frameCount)
-				return false;
-			if (co.wait is WaitForSeconds)
-				return Time.time >= co.until;
-			return true;
 		}
 
 		// ---- destroying ----
@@ -455,15 +393,10 @@ namespace UnityEngine
 			if (obj.destroyed)
 				return;
 			GameObject go = obj as GameObject;
-			Component component = obj as Component;
 			if ((object)go != null)
 				DestroyGameObject(go);
-			else if (component is Transform)
-				Debug.LogError("Destroying the transform component is not allowed.");
-			else if ((object)component != null)
-				DestroyComponent(component);
 			else
-				obj.destroyed = true;
+				DestroyComponent((Component)obj);
 		}
 
 		// OnDisable then OnDestroy on the whole hierarchy; the object leaves the scene and its parent.

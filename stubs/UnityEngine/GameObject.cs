@@ -15,10 +15,6 @@ namespace UnityEngine
 		public string tag = "Untagged";
 		public int layer;
 
-		public GameObject() : this("New Game Object")
-		{
-		}
-
 		public GameObject(string name)
 		{
 			this.name = name;
@@ -42,7 +38,6 @@ namespace UnityEngine
 		public bool active
 		{
 			get { return activeSelf; }
-			set { Engine.SetActive(new List<GameObject> { this }, value); }
 		}
 
 		public void SetActiveRecursively(bool state)
@@ -67,8 +62,6 @@ namespace UnityEngine
 
 		public Component AddComponent(Type componentType)
 		{
-			if (componentType == typeof(Transform))
-				return transformComponent;
 			foreach (RequireComponent require in componentType.GetCustomAttributes(typeof(RequireComponent), true))
 				if ((object)GetComponent(require.m_Type0) == null)
 					AddComponent(require.m_Type0);
@@ -90,14 +83,6 @@ namespace UnityEngine
 		{
 			foreach (Component c in components)
 				if (!c.destroyed && type.IsInstanceOfType(c))
-					return c;
-			return null;
-		}
-
-		public Component GetComponent(string type)
-		{
-			foreach (Component c in components)
-				if (!c.destroyed && c.GetType().Name == type)
 					return c;
 			return null;
 		}
@@ -209,21 +194,12 @@ namespace UnityEngine
 			Engine.Send("SendMessageUpwards", all, methodName, value, hasValue, options);
 		}
 
-		// An active object by name, or by path ("a/b", "/root/child").
+		// An active object by name.
 		public static GameObject Find(string name)
 		{
-			string[] parts = name.Split('/');
-			bool rooted = name.StartsWith("/");
-			string first = rooted ? parts[1] : parts[0];
-			string rest = string.Join("/", parts, rooted ? 2 : 1, parts.Length - (rooted ? 2 : 1));
 			foreach (GameObject go in Engine.Objects)
-			{
-				if (go.destroyed || go.name != first || (rooted && (object)go.transform.parentTransform != null))
-					continue;
-				Transform found = rest.Length == 0 ? go.transform : go.transform.Find(rest);
-				if ((object)found != null && found.gameObject.activeSelf)
-					return found.gameObject;
-			}
+				if (!go.destroyed && go.activeSelf && go.name == name)
+					return go;
 			return null;
 		}
 
@@ -249,7 +225,5 @@ namespace UnityEngine
 		public Collider collider { get { return GetComponent<Collider>(); } }
 		public Camera camera { get { return GetComponent<Camera>(); } }
 		public ParticleSystem particleSystem { get { return GetComponent<ParticleSystem>(); } }
-		public AudioSource audio { get { return GetComponent<AudioSource>(); } }
-		public Rigidbody rigidbody { get { return GetComponent<Rigidbody>(); } }
 	}
 }

@@ -1,6 +1,5 @@
 // Stand-in for the Unity engine (UnityEngine): headless, nothing is drawn. Base of every engine object.
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Reflection;
 
@@ -85,20 +84,9 @@ namespace UnityEngine
 			Engine.ScheduleDestroy(obj, Time.time + t);
 		}
 
-		public static void DestroyImmediate(Object obj)
-		{
-			if (IsNull(obj))
-				return;
-			Engine.DestroyNow(obj);
-		}
-
 		public static void DontDestroyOnLoad(Object target)
 		{
-			GameObject go = target as GameObject;
-			if ((object)go == null && target is Component)
-				go = ((Component)target).gameObject;
-			if ((object)go != null)
-				go.dontDestroyOnLoad = true;
+			((GameObject)target).dontDestroyOnLoad = true;
 		}
 
 		public static Object Instantiate(Object original)
@@ -117,8 +105,6 @@ namespace UnityEngine
 			Component sourceComponent = original as Component;
 			if ((object)sourceComponent != null)
 				source = sourceComponent.gameObject;
-			if ((object)source == null)
-				throw new ArgumentException("The thing you want to instantiate is null or not a GameObject/Component.");
 
 			Dictionary<Object, Object> map = new Dictionary<Object, Object>(ReferenceComparer.Instance);
 			List<Component> clones = new List<Component>();
@@ -135,8 +121,7 @@ namespace UnityEngine
 			foreach (Component clone in clones)
 				clone.AfterClone();
 
-			if (!Engine.IsLoading)
-				Engine.Wake(root);
+			Engine.Wake(root);
 			return (object)sourceComponent != null ? map[sourceComponent] : root;
 		}
 
@@ -181,39 +166,11 @@ namespace UnityEngine
 				foreach (FieldInfo f in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
 				{
 					object value = f.GetValue(clone);
-					if (value == null)
-						continue;
-					if (value is Object)
-					{
-						Object mapped;
-						if (map.TryGetValue((Object)value, out mapped))
-							f.SetValue(clone, mapped);
-					}
-					else if (value is Array && typeof(Object).IsAssignableFrom(value.GetType().GetElementType()))
-					{
-						Array array = (Array)((Array)value).Clone();
-						for (int i = 0; i < array.Length; i++)
-							array.SetValue(Remap(array.GetValue(i), map), i);
-						f.SetValue(clone, array);
-					}
-					else if (value is IList && value.GetType().IsGenericType && value.GetType().GetGenericTypeDefinition() == typeof(List<>)
-						&& typeof(Object).IsAssignableFrom(value.GetType().GetGenericArguments()[0]))
-					{
-						IList list = (IList)Activator.CreateInstance(value.GetType());
-						foreach (object item in (IList)value)
-							list.Add(Remap(item, map));
-						f.SetValue(clone, list);
-					}
+					Object mapped;
+					if (value is Object && map.TryGetValue((Object)value, out mapped))
+						f.SetValue(clone, mapped);
 				}
 			}
-		}
-
-		static object Remap(object item, Dictionary<Object, Object> map)
-		{
-			Object mapped;
-			if (item is Object && map.TryGetValue((Object)item, out mapped))
-				return mapped;
-			return item;
 		}
 
 		public static Object FindObjectOfType(Type type)

@@ -6,7 +6,6 @@ namespace UnityEngine
 	{
 		public float duration = 1f;
 		public bool loop;
-		public bool playOnAwake = true;
 		public float playbackSpeed = 1f;
 		public float time;
 
@@ -17,7 +16,6 @@ namespace UnityEngine
 		public void Play() { Play(true); }
 		public void Stop() { Stop(true); }
 		public void Clear() { Clear(true); }
-		public bool IsAlive() { return IsAlive(true); }
 
 		public void Play(bool withChildren)
 		{
@@ -51,11 +49,8 @@ namespace UnityEngine
 
 		void OnEnable()
 		{
-			if (playOnAwake)
-			{
-				time = 0f;
-				playing = true;
-			}
+			time = 0f;
+			playing = true;
 		}
 
 		// A copy made by Instantiate is still until it plays.

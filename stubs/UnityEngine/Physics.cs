@@ -5,12 +5,6 @@ namespace UnityEngine
 {
 	public struct RaycastHit
 	{
-		public Vector3 point;
-		public Vector3 normal;
-		public float distance;
-		public Collider collider;
-
-		public Transform transform { get { return collider != null ? collider.transform : null; } }
 	}
 
 	public struct LayerMask
@@ -18,19 +12,9 @@ namespace UnityEngine
 		// Unity's built-in layers and the user layers the game's scenes use.
 		static readonly string[] names = { "Default", "TransparentFX", "Ignore Raycast", null, "Water", null, null, null, "Waterposts" };
 
-		public int value;
-
-		public static implicit operator int(LayerMask mask) { return mask.value; }
-		public static implicit operator LayerMask(int value) { LayerMask m; m.value = value; return m; }
-
 		public static int NameToLayer(string layerName)
 		{
 			return System.Array.IndexOf(names, layerName);
-		}
-
-		public static string LayerToName(int layer)
-		{
-			return layer >= 0 && layer < names.Length && names[layer] != null ? names[layer] : "";
 		}
 	}
 
@@ -39,7 +23,6 @@ namespace UnityEngine
 		public const int AllLayers = -1;
 		public const int DefaultRaycastLayers = ~(1 << 2);
 
-		static HashSet<(Collider, Collider)> ignored = new HashSet<(Collider, Collider)>();
 		static HashSet<(Collider, Collider)> touching = new HashSet<(Collider, Collider)>();
 
 		// Enabled colliders on active objects whose layer is in the mask.
@@ -66,11 +49,6 @@ namespace UnityEngine
 			return found.ToArray();
 		}
 
-		public static bool SphereCast(Vector3 origin, float radius, Vector3 direction, out RaycastHit hitInfo, float distance)
-		{
-			return SphereCast(origin, radius, direction, out hitInfo, distance, DefaultRaycastLayers);
-		}
-
 		// The sphere's sweep against each box grown by the radius; boxes around the start are not hit.
 		public static bool SphereCast(Vector3 origin, float radius, Vector3 direction, out RaycastHit hitInfo, float distance, int layerMask)
 		{
@@ -78,36 +56,25 @@ namespace UnityEngine
 			Vector3 dir = direction.normalized;
 			if (dir == Vector3.zero)
 				return false;
-			bool hit = false;
 			foreach (Collider c in Colliders(layerMask))
 			{
 				Bounds b = c.bounds;
 				b.extents += Vector3.one * radius;
 				float t;
-				Vector3 normal;
-				if (RayBox(origin, dir, b, out t, out normal) && t <= distance && (!hit || t < hitInfo.distance))
-				{
-					hit = true;
-					hitInfo.distance = t;
-					hitInfo.normal = normal;
-					hitInfo.point = origin + dir * t - normal * radius;
-					hitInfo.collider = c;
-				}
+				if (RayBox(origin, dir, b, out t) && t <= distance)
+					return true;
 			}
-			return hit;
+			return false;
 		}
 
-		// Slab test: the entry distance along dir and the normal of the entered face.
-		static bool RayBox(Vector3 origin, Vector3 dir, Bounds b, out float t, out Vector3 normal)
+		// Slab test: the entry distance along dir.
+		static bool RayBox(Vector3 origin, Vector3 dir, Bounds b, out float t)
 		{
 			float[] o = { origin.x, origin.y, origin.z }, d = { dir.x, dir.y, dir.z };
 			Vector3 bmin = b.min, bmax = b.max;
 			float[] lo = { bmin.x, bmin.y, bmin.z }, hi = { bmax.x, bmax.y, bmax.z };
 			float tmin = float.NegativeInfinity, tmax = float.PositiveInfinity;
-			int axis = -1;
-			float sign = 0f;
 			t = 0f;
-			normal = Vector3.zero;
 			for (int i = 0; i < 3; i++)
 			{
 				if (Mathf.Abs(d[i]) < 1e-8f)
@@ -118,33 +85,23 @@ namespace UnityEngine
 				}
 				float t1 = (lo[i] - o[i]) / d[i], t2 = (hi[i] - o[i]) / d[i];
 				if (t1 > t2) { float tmp = t1; t1 = t2; t2 = tmp; }
-				if (t1 > tmin) { tmin = t1; axis = i; sign = d[i] > 0f ? -1f : 1f; }
+				if (t1 > tmin) tmin = t1;
 				if (t2 < tmax) tmax = t2;
 				if (tmin > tmax)
 					return false;
 			}
-			if (axis < 0 || tmin < 0f)
+			if (tmin < 0f)
 				return false;
 			t = tmin;
-			normal = axis == 0 ? new Vector3(sign, 0f, 0f) : (axis == 1 ? new Vector3(0f, sign, 0f) : new Vector3(0f, 0f, sign));
 			return true;
 		}
 
-		// Remembered only: nothing here collides.
-		public static void IgnoreCollision(Collider collider1, Collider collider2) { IgnoreCollision(collider1, collider2, true); }
-
+		// Nothing here collides.
 		public static void IgnoreCollision(Collider collider1, Collider collider2, bool ignore)
 		{
-			if (ignore)
-				ignored.Add((collider1, collider2));
-			else
-			{
-				ignored.Remove((collider1, collider2));
-				ignored.Remove((collider2, collider1));
-			}
 		}
 
-		// Each frame: trigger colliders against character controllers and rigidbodies' colliders; both objects get OnTriggerEnter/OnTriggerExit.
+		// Each frame: trigger colliders against character controllers; both objects get OnTriggerEnter/OnTriggerExit.
 		internal static void UpdateTriggers()
 		{
 			List<Collider> all = Colliders(AllLayers);
@@ -155,7 +112,7 @@ namespace UnityEngine
 					continue;
 				Bounds tb = t.bounds;
 				foreach (Collider m in all)
-					if ((m is CharacterController || m.GetComponent<Rigidbody>() != null) && m.gameObject != t.gameObject && !now.Contains((m, t)) && tb.Intersects(m.bounds))
+					if (m is CharacterController && m.gameObject != t.gameObject && !now.Contains((m, t)) && tb.Intersects(m.bounds))
 						now.Add((t, m));
 			}
 			foreach ((Collider, Collider) pair in touching)
@@ -180,10 +137,9 @@ namespace UnityEngine
 				other.SendMessage(message, trigger, SendMessageOptions.DontRequireReceiver);
 		}
 
-		// Forget the remembered pairs (a new scene).
+		// Forget the touching pairs (a new scene).
 		internal static void Reset()
 		{
-			ignored.Clear();
 			touching.Clear();
 		}
 	}

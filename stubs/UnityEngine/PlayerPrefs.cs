@@ -13,7 +13,6 @@ namespace UnityEngine
 		// One "key<TAB>value" line per entry; read on first use, written on every change.
 		public static string FilePath
 		{
-			get { return filePath; }
 			set { filePath = value; values = null; }
 		}
 
@@ -39,8 +38,6 @@ namespace UnityEngine
 		}
 
 		public static int GetInt(string key) { return GetInt(key, 0); }
-		public static float GetFloat(string key) { return GetFloat(key, 0f); }
-		public static string GetString(string key) { return GetString(key, ""); }
 
 		public static int GetInt(string key, int defaultValue)
 		{
@@ -49,34 +46,7 @@ namespace UnityEngine
 			return Values.TryGetValue(key, out s) && int.TryParse(s, NumberStyles.Integer, CultureInfo.InvariantCulture, out v) ? v : defaultValue;
 		}
 
-		public static float GetFloat(string key, float defaultValue)
-		{
-			float v;
-			string s;
-			return Values.TryGetValue(key, out s) && float.TryParse(s, NumberStyles.Float, CultureInfo.InvariantCulture, out v) ? v : defaultValue;
-		}
-
-		public static string GetString(string key, string defaultValue)
-		{
-			string s;
-			return Values.TryGetValue(key, out s) ? s : defaultValue;
-		}
-
 		public static void SetInt(string key, int value) { Set(key, value.ToString(CultureInfo.InvariantCulture)); }
-		public static void SetFloat(string key, float value) { Set(key, value.ToString("R", CultureInfo.InvariantCulture)); }
-		public static void SetString(string key, string value) { Set(key, value); }
-
-		public static bool HasKey(string key)
-		{
-			return Values.ContainsKey(key);
-		}
-
-		public static void DeleteAll()
-		{
-			Values.Clear();
-			Save();
-		}
-
 		static void Set(string key, string value)
 		{
 			Values[key] = value;

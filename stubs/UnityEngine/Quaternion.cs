@@ -47,7 +47,6 @@ namespace UnityEngine
 				}
 				return new Vector3(Wrap360(ex * Mathf.Rad2Deg), Wrap360(ey * Mathf.Rad2Deg), Wrap360(ez * Mathf.Rad2Deg));
 			}
-			set { this = Euler(value); }
 		}
 
 		static float Wrap360(float a)
@@ -68,8 +67,6 @@ namespace UnityEngine
 			Vector3 u = Vector3.Cross(f, r);
 			return FromAxes(r, u, f);
 		}
-
-		public static Quaternion LookRotation(Vector3 forward) { return LookRotation(forward, Vector3.up); }
 
 		// The rotation whose matrix has the columns r, u, f.
 		static Quaternion FromAxes(Vector3 r, Vector3 u, Vector3 f)
@@ -156,14 +153,6 @@ namespace UnityEngine
 				wb = Mathf.Sin(t * th) / s;
 			}
 			return Normalized(new Quaternion(a.x * wa + b.x * wb, a.y * wa + b.y * wb, a.z * wa + b.z * wb, a.w * wa + b.w * wb));
-		}
-
-		public static Quaternion Lerp(Quaternion a, Quaternion b, float t)
-		{
-			t = Mathf.Clamp01(t);
-			if (Dot(a, b) < 0f)
-				b = new Quaternion(-b.x, -b.y, -b.z, -b.w);
-			return Normalized(new Quaternion(a.x + (b.x - a.x) * t, a.y + (b.y - a.y) * t, a.z + (b.z - a.z) * t, a.w + (b.w - a.w) * t));
 		}
 
 		public static Quaternion RotateTowards(Quaternion from, Quaternion to, float maxDegreesDelta)

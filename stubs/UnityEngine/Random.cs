@@ -3,14 +3,12 @@ namespace UnityEngine
 {
 	public static class Random
 	{
-		static int currentSeed = System.Environment.TickCount;
-		static System.Random rng = new System.Random(currentSeed);
+		static System.Random rng = new System.Random();
 
 		// Setting the seed restarts the sequence.
 		public static int seed
 		{
-			get { return currentSeed; }
-			set { currentSeed = value; rng = new System.Random(value); }
+			set { rng = new System.Random(value); }
 		}
 
 		// Between 0 and 1, both included.
@@ -29,17 +27,6 @@ namespace UnityEngine
 				float z = Range(-1f, 1f), t = Range(0f, 2f * Mathf.PI);
 				float r = Mathf.Sqrt(1f - z * z);
 				return new Vector3(r * Mathf.Cos(t), r * Mathf.Sin(t), z);
-			}
-		}
-
-		public static Vector3 insideUnitSphere { get { return onUnitSphere * Mathf.Pow(value, 1f / 3f); } }
-
-		public static Vector2 insideUnitCircle
-		{
-			get
-			{
-				float t = Range(0f, 2f * Mathf.PI), r = Mathf.Sqrt(value);
-				return new Vector2(r * Mathf.Cos(t), r * Mathf.Sin(t));
 			}
 		}
 	}

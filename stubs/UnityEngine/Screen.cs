@@ -3,8 +3,8 @@ namespace UnityEngine
 {
 	public static class Screen
 	{
-		public static int width { get; set; } = 760;
-		public static int height { get; set; } = 500;
+		public static int width { get; } = 760;
+		public static int height { get; } = 500;
 		public static bool showCursor { get; set; } = true;
 	}
 }

@@ -41,21 +41,6 @@ namespace UnityEngine
 				newParent.children.Add(this);
 		}
 
-		public Transform root
-		{
-			get { Transform t = this; while ((object)t.parentTransform != null) t = t.parentTransform; return t; }
-		}
-
-		public int childCount
-		{
-			get { return children.Count; }
-		}
-
-		public Transform GetChild(int index)
-		{
-			return children[index];
-		}
-
 		public IEnumerator GetEnumerator()
 		{
 			return new List<Transform>(children).GetEnumerator();
@@ -78,16 +63,9 @@ namespace UnityEngine
 			get { return (object)parentTransform != null ? Vector3.Scale(parentTransform.lossyScale, localScale) : localScale; }
 		}
 
-		public Vector3 eulerAngles
-		{
-			get { return rotation.eulerAngles; }
-			set { rotation = Quaternion.Euler(value); }
-		}
-
 		public Vector3 localEulerAngles
 		{
 			get { return localRotation.eulerAngles; }
-			set { localRotation = Quaternion.Euler(value); }
 		}
 
 		public Vector3 forward
@@ -123,42 +101,10 @@ namespace UnityEngine
 			return rotation * direction;
 		}
 
-		public Vector3 InverseTransformDirection(Vector3 direction)
-		{
-			return Quaternion.Inverse(rotation) * direction;
-		}
-
-		public void Translate(Vector3 translation)
-		{
-			position += TransformDirection(translation);
-		}
-
-		public void Rotate(Vector3 eulerAngles)
-		{
-			localRotation = localRotation * Quaternion.Euler(eulerAngles);
-		}
-
-		public void RotateAround(Vector3 point, Vector3 axis, float angle)
-		{
-			Quaternion q = Quaternion.AngleAxis(angle, axis);
-			position = point + q * (position - point);
-			rotation = q * rotation;
-		}
-
 		// Unity 3's old call: the axis is in local space, the angle in radians.
 		public void RotateAroundLocal(Vector3 axis, float angle)
 		{
 			localRotation = localRotation * Quaternion.AngleAxis(angle * Mathf.Rad2Deg, axis);
-		}
-
-		public void LookAt(Transform target)
-		{
-			LookAt(target.position, Vector3.up);
-		}
-
-		public void LookAt(Transform target, Vector3 worldUp)
-		{
-			LookAt(target.position, worldUp);
 		}
 
 		public void LookAt(Vector3 worldPosition)

@@ -33,8 +33,6 @@ namespace pumpkin.display
 		{
 		}
 
-		public string currentLabel { get { return frame as string; } }
-
 		// No art: a named child is made on first use and kept in the display list.
 		public T getChildByName<T>(string name) where T : DisplayObject
 		{
@@ -67,7 +65,6 @@ namespace pumpkin.display
 
 		// A frame keeps one script: adding another replaces it.
 		public void addFrameScript(string label, EventDispatcher.EventCallback callback) { AddScript(label, callback); }
-		public void addFrameScript(int frameNumber, EventDispatcher.EventCallback callback) { AddScript(frameNumber, callback); }
 
 		private void AddScript(object at, EventDispatcher.EventCallback callback)
 		{

@@ -20,10 +20,5 @@ namespace DALTETEC.Core
 		}
 
 		public TimeSource MasterSource { get { return masterSource; } }
-
-		public static void Reset()
-		{
-			instance = null;
-		}
 	}
 }

@@ -34,7 +34,6 @@ namespace DALTETEC.Core
 
 		public float TimeMultiplier
 		{
-			get { return timeMultiplier; }
 			set
 			{
 				Advance();

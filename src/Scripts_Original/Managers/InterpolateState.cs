@@ -23,10 +23,6 @@ public class InterpolateState : MonoBehaviour {
 	
 	public float InterpolateInTime
 	{
-		get
-		{
-			return interpolateInTime;
-		}
 		set
 		{
 			interpolateInTime = value;

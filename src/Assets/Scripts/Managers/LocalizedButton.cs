@@ -7,8 +7,7 @@ public class LocalizedButton
 	public enum Alignment
 	{
 		left,
-		center,
-		right
+		center
 	}
 	
 	public MovieClip mc;

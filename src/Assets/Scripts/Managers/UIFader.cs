@@ -10,32 +10,26 @@ public class UIFader : MonoBehaviour
 	
 	public delegate void FadeCompleted();
 	
+	// nothing is drawn: a fade only takes its time, then calls onCompleted
 	public class FadeMessage
 	{
-		public FadeType type;
 		public float secs;
 		public FadeCompleted onCompleted;
 		
 		public FadeMessage(FadeType _type, float _secs, FadeCompleted _onCompleted = null)
 		{
-			type = _type;
 			secs = _secs;
 			onCompleted = _onCompleted;
 		}
 	}
 	
-	// 0: the screen is clear, 1: it is black
-	protected float alpha = 0.0f;
 	protected FadeMessage currentFade = null;
 	protected float fadeStartTime;
-	
-	public float Alpha { get { return alpha; } }
 	
 	void StartFade(FadeMessage msg)
 	{
 		currentFade = msg;
 		fadeStartTime = TimeManager.Instance.MasterSource.TotalTime;
-		alpha = msg.type == FadeType.FadeIn ? 1.0f : 0.0f;
 	}
 	
 	void Update()
@@ -44,7 +38,6 @@ public class UIFader : MonoBehaviour
 			return;
 		
 		float t = Mathf.Clamp((TimeManager.Instance.MasterSource.TotalTime - fadeStartTime) / currentFade.secs, 0.0f, 1.0f);
-		alpha = currentFade.type == FadeType.FadeIn ? 1.0f - t : t;
 		
 		if(t >= 1.0f)
 		{

@@ -20,10 +20,6 @@ namespace DALTETEC.Core.FSM
 		protected TState currentState;
 		protected bool hasState = false;
 
-		public Object()
-		{
-		}
-
 		public void AddState(TState state, Function enter, Function exec, Function exit)
 		{
 			StateFunctions functions = new StateFunctions();
