@@ -10,7 +10,7 @@ namespace UnityEngine
 		static string filePath = "playerprefs.txt";
 		static Dictionary<string, string> values;
 
-		// One "key<TAB>value" line per entry; read on first use, written on every change.
+		// One "key<TAB>value" line per entry; read on first use, written on Save.
 		public static string FilePath
 		{
 			set { filePath = value; values = null; }
@@ -46,12 +46,7 @@ namespace UnityEngine
 			return Values.TryGetValue(key, out s) && int.TryParse(s, NumberStyles.Integer, CultureInfo.InvariantCulture, out v) ? v : defaultValue;
 		}
 
-		public static void SetInt(string key, int value) { Set(key, value.ToString(CultureInfo.InvariantCulture)); }
-		static void Set(string key, string value)
-		{
-			Values[key] = value;
-			Save();
-		}
+		public static void SetInt(string key, int value) { Values[key] = value.ToString(CultureInfo.InvariantCulture); }
 
 		public static void Save()
 		{
