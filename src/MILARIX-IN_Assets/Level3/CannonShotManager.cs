@@ -38,8 +38,9 @@ public class CannonShotManager : MonoBehaviour
 	#endregion
 
 	#region State
-	protected List<PoolObject> spotPool;
-	protected List<PoolObject> ballPool;
+	// a pooled spot or ball is free while it is switched off
+	protected List<GameObject> spotPool;
+	protected List<GameObject> ballPool;
 
 	protected float timeCounter;
 
@@ -104,13 +105,13 @@ public class CannonShotManager : MonoBehaviour
 	// sent by a spot when it has exploded
 	protected void OnSpotExplosion(GameObject spot)
 	{
-		Release(spotPool, spot);
+		Release(spot);
 	}
 
 	// sent by a ball when it has landed
 	protected void OnBallLanded(GameObject ball)
 	{
-		Release(ballPool, ball);
+		Release(ball);
 	}
 	#endregion
 
@@ -120,9 +121,9 @@ public class CannonShotManager : MonoBehaviour
 		return GetFree(ballPool);
 	}
 
-	protected List<PoolObject> InitializePool(int dimension, GameObject prefab)
+	protected List<GameObject> InitializePool(int dimension, GameObject prefab)
 	{
-		List<PoolObject> pool = new List<PoolObject>(dimension);
+		List<GameObject> pool = new List<GameObject>(dimension);
 
 		if (prefab == null)
 			return pool;
@@ -133,47 +134,27 @@ public class CannonShotManager : MonoBehaviour
 			go.transform.parent = transform;
 			go.SetActiveRecursively(false);
 
-			pool.Add(new PoolObject(go));
+			pool.Add(go);
 		}
 
 		return pool;
 	}
 
-	protected GameObject GetFree(List<PoolObject> pool)
+	// the caller switches it on at once
+	protected GameObject GetFree(List<GameObject> pool)
 	{
-		foreach (PoolObject poolObject in pool)
-		{
-			if (poolObject.isFree)
-			{
-				poolObject.isFree = false;
-				return poolObject.Object;
-			}
-		}
-
-		return null;
+		return pool.Find(go => !go.active);
 	}
 
-	protected void Release(List<PoolObject> pool, GameObject go)
+	protected void Release(GameObject go)
 	{
-		foreach (PoolObject poolObject in pool)
-		{
-			if (poolObject.Object == go)
-			{
-				poolObject.isFree = true;
-				break;
-			}
-		}
-
 		go.SetActiveRecursively(false);
 	}
 
-	protected void ReleaseAll(List<PoolObject> pool)
+	protected void ReleaseAll(List<GameObject> pool)
 	{
-		foreach (PoolObject poolObject in pool)
-		{
-			poolObject.isFree = true;
-			poolObject.Object.SetActiveRecursively(false);
-		}
+		foreach (GameObject go in pool)
+			go.SetActiveRecursively(false);
 	}
 	#endregion
 
@@ -202,25 +183,4 @@ public class CannonShotManager : MonoBehaviour
 		return new Vector3(playerPos.x + offset.x, shotStartPosition.y, playerPos.z + offset.z);
 	}
 	#endregion
-
-	protected class PoolObject
-	{
-		private GameObject gameObject;
-
-		public bool isFree;
-
-		public PoolObject(GameObject go)
-		{
-			gameObject = go;
-			isFree = true;
-		}
-
-		public GameObject Object
-		{
-			get
-			{
-				return gameObject;
-			}
-		}
-	}
 }
