@@ -62,28 +62,23 @@ public static class Levels
 	{
 		GameObject pools = Make("Pools", scene);
 		Add<HatManager>(pools, h => {
-			h.HatPrefabPlayer = HatPrefab("HatPlayer"); h.NumHatsPlayer = 1;
-			h.HatPrefabCowboy = HatPrefab("HatCowboy"); h.NumHatsCowboy = 10;
-			h.HatPrefabBandit = HatPrefab("HatBandit"); h.NumHatsBandit = 6;
-			h.HatPrefabInmate = HatPrefab("HatInmate"); h.NumHatsInmate = 10;
-			h.HatPrefabMexican = HatPrefab("HatMexican"); h.NumHatsMexican = 8;
-			h.HatPrefabBigMexican = HatPrefab("HatBigMexican"); h.NumHatsBigMexican = 4;
-			h.HatPrefabIndian = HatPrefab("HatIndian"); h.NumHatsIndian = 10;
-			h.HatPrefabSudist = HatPrefab("HatSudist"); h.NumHatsSudist = 8;
-			h.HatPrefabNordist = HatPrefab("HatNordist"); h.NumHatsNordist = 8;
-			h.HatPrefabGirl = HatPrefab("HatGirl"); h.NumHatsGirl = 2;
-			h.HatPrefabPianist = HatPrefab("HatPianist"); h.NumHatsPianist = 1;
-			h.HatPrefabBossJailer = HatPrefab("HatBossJailer"); h.NumHatsBossJailer = 1;
-			h.HatPrefabBossIndian = HatPrefab("HatBossIndian"); h.NumHatsBossIndian = 1;
-			h.HatPrefabBossFinal = HatPrefab("HatBossFinal"); h.NumHatsBossFinal = 1;
+			h.HatPrefabPlayer = Prefab<MeshRenderer>("HatPlayer"); h.NumHatsPlayer = 1;
+			h.HatPrefabCowboy = Prefab<MeshRenderer>("HatCowboy"); h.NumHatsCowboy = 10;
+			h.HatPrefabBandit = Prefab<MeshRenderer>("HatBandit"); h.NumHatsBandit = 6;
+			h.HatPrefabInmate = Prefab<MeshRenderer>("HatInmate"); h.NumHatsInmate = 10;
+			h.HatPrefabMexican = Prefab<MeshRenderer>("HatMexican"); h.NumHatsMexican = 8;
+			h.HatPrefabBigMexican = Prefab<MeshRenderer>("HatBigMexican"); h.NumHatsBigMexican = 4;
+			h.HatPrefabIndian = Prefab<MeshRenderer>("HatIndian"); h.NumHatsIndian = 10;
+			h.HatPrefabSudist = Prefab<MeshRenderer>("HatSudist"); h.NumHatsSudist = 8;
+			h.HatPrefabNordist = Prefab<MeshRenderer>("HatNordist"); h.NumHatsNordist = 8;
+			h.HatPrefabGirl = Prefab<MeshRenderer>("HatGirl"); h.NumHatsGirl = 2;
+			h.HatPrefabPianist = Prefab<MeshRenderer>("HatPianist"); h.NumHatsPianist = 1;
+			h.HatPrefabBossJailer = Prefab<MeshRenderer>("HatBossJailer"); h.NumHatsBossJailer = 1;
+			h.HatPrefabBossIndian = Prefab<MeshRenderer>("HatBossIndian"); h.NumHatsBossIndian = 1;
+			h.HatPrefabBossFinal = Prefab<MeshRenderer>("HatBossFinal"); h.NumHatsBossFinal = 1;
 		});
-		Add<HairManager>(pools, h => { h.HairPrefab = Prefab("Hair", go => Add<MeshRenderer>(go)); h.poolDimension = 10; });
-		Add<MustacheManager>(pools, m => { m.MustachePrefab = Prefab("Mustache", go => Add<MeshRenderer>(go)); m.numMustaches = 10; });
-	}
-
-	static GameObject HatPrefab(string name)
-	{
-		return Prefab(name, go => Add<MeshRenderer>(go));
+		Add<HairManager>(pools, h => { h.HairPrefab = Prefab<MeshRenderer>("Hair"); h.poolDimension = 10; });
+		Add<MustacheManager>(pools, m => { m.MustachePrefab = Prefab<MeshRenderer>("Mustache"); m.numMustaches = 10; });
 	}
 
 	// ---------- props ----------

@@ -37,25 +37,31 @@ public static class Scenes
 		foreach (string part in path.Split('/'))
 		{
 			Transform next = t.FindChild(part);
-			t = next != null ? next : Make(part, t).transform;
-			t.localPosition = next != null ? t.localPosition : Vector3.zero;
+			if (next == null)
+			{
+				next = Make(part, t).transform;
+				next.localPosition = Vector3.zero;
+			}
+			t = next;
 		}
 		return t;
 	}
 
 	public static Material Mat(string name) { Material m = new Material(); m.name = name; return m; }
 
-	public static GameObject Prefab(string name, Action<GameObject> setup)
+	// A prefab: switched off, only instantiated.
+	public static GameObject Prefab(string name, Action<GameObject> setup, Transform parent = null)
 	{
-		GameObject go = Make(name);
+		GameObject go = Make(name, parent);
 		setup(go);
 		go.SetActiveRecursively(false);
 		return go;
 	}
 
-	static ParticleSystem Particles(string name)
+	// The blank art's prefabs: one renderer or one particle system on the root.
+	public static GameObject Prefab<T>(string name, Transform parent = null) where T : Component
 	{
-		return Prefab(name, go => Add<ParticleSystem>(go)).GetComponent<ParticleSystem>();
+		return Prefab(name, go => Add<T>(go), parent);
 	}
 
 	// ---------- boot scene ----------
@@ -72,15 +78,13 @@ public static class Scenes
 		Add<SoundsManager>(managers);
 		Add<MovelistManager>(managers);
 		Add<EffectsManager>(managers, e => {
-			e.wood_little = Prefab("fx_wood_little", go => Add<ParticleSystem>(go));
-			e.wood_big = Prefab("fx_wood_big", go => Add<ParticleSystem>(go));
-			e.bottle = Prefab("fx_bottle", go => Add<ParticleSystem>(go));
-			e.dust = Prefab("fx_dust", go => Add<ParticleSystem>(go));
-			e.rage_aura = Prefab("fx_rage_aura", go => Add<ParticleSystem>(go));
-			e.bonus_money = Prefab("fx_bonus_money", go => Add<ParticleSystem>(go));
-			e.bonus_medKit = Prefab("fx_bonus_medKit", go => Add<ParticleSystem>(go));
-			foreach (GameObject p in new[] { e.wood_little, e.wood_big, e.bottle, e.dust, e.rage_aura, e.bonus_money, e.bonus_medKit })
-				p.transform.parent = managers.transform;
+			e.wood_little = Prefab<ParticleSystem>("fx_wood_little", managers.transform);
+			e.wood_big = Prefab<ParticleSystem>("fx_wood_big", managers.transform);
+			e.bottle = Prefab<ParticleSystem>("fx_bottle", managers.transform);
+			e.dust = Prefab<ParticleSystem>("fx_dust", managers.transform);
+			e.rage_aura = Prefab<ParticleSystem>("fx_rage_aura", managers.transform);
+			e.bonus_money = Prefab<ParticleSystem>("fx_bonus_money", managers.transform);
+			e.bonus_medKit = Prefab<ParticleSystem>("fx_bonus_medKit", managers.transform);
 		});
 		Add<CharacterFxManager>(managers, m => {
 			List<CharacterFxManager.CharacterHitFx> list = new List<CharacterFxManager.CharacterHitFx>();
@@ -89,8 +93,7 @@ public static class Scenes
 				CharacterFxManager.CharacterHitFx fx = new CharacterFxManager.CharacterHitFx();
 				fx.name = n;
 				fx.spawnPoint = n == "Block" ? CharacterFxManager.HitFxSpawnPoint.LeftHand : CharacterFxManager.HitFxSpawnPoint.Head;
-				fx.fxList = new ParticleSystem[] { Particles("fx_" + n) };
-				fx.fxList[0].transform.parent = managers.transform;
+				fx.fxList = new ParticleSystem[] { Prefab<ParticleSystem>("fx_" + n, managers.transform).GetComponent<ParticleSystem>() };
 				fx.cacheCount = 4;
 				list.Add(fx);
 			}

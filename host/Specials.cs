@@ -80,7 +80,7 @@ public static class Specials
 
 		GameObject bottles = Make("FlyingBottles", scene);
 		Add<FlyingBottlesManager>(bottles, f => {
-			f.BottlePrefab = Prefab("FlyingBottle", go => Add<MeshRenderer>(go));
+			f.BottlePrefab = Prefab<MeshRenderer>("FlyingBottle");
 			f.numBottles = 4;
 			f.BottleMaterials = new List<Material> { Mat("bottle_green"), Mat("bottle_brown"), Mat("bottle_clear") };
 			f.throw_min_DeltaTime = 4; f.throw_max_DeltaTime = 9; f.noBottleDelayTime = 2;
