@@ -3,29 +3,16 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using Xunit;
+using static Play;
 
 // Level 1's fight (issue 7), played through the host's scenes with the player's keys.
 public class Level1Tests
 {
-	static Character Player { get { return Play.Find<Character>("Player"); } }
-	static NPCsManager Npcs { get { return Play.Find<NPCsManager>("NPCsManager"); } }
 
 	static Character Nearest()
 	{
 		Vector3 p = Player.transform.position;
 		return Npcs.ActiveNpcs.Where(n => !n.IsDead).OrderBy(n => (n.transform.position - p).magnitude).First();
-	}
-
-	// Runs frames, calling look() after each; returns what it recorded.
-	static List<T> Watch<T>(GameHost host, int frames, Func<T> look)
-	{
-		List<T> seen = new List<T>();
-		for (int i = 0; i < frames; i++)
-		{
-			host.Frames(1);
-			seen.Add(look());
-		}
-		return seen;
 	}
 
 	// Walks the player to the nearest foe and punches it until it is down.

@@ -5,37 +5,11 @@ using System.Linq;
 using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;
+using static Play;
 
 // Levels 2 to 7 and their specials (issue 10), each reached as a player does: saved progress, then Continue.
 public class LevelsTests
 {
-	static Character Player { get { return Play.Find<Character>("Player"); } }
-	static NPCsManager Npcs { get { return Play.Find<NPCsManager>("NPCsManager"); } }
-
-	// Saved progress at level n ("cl" is the level index), Continue on the start page, the tutorial popup, Ready?/Brawl!
-	static GameHost Level(int n)
-	{
-		string dir = Directory.CreateTempSubdirectory("sb2").FullName;
-		File.WriteAllText(Path.Combine(dir, "playerprefs.txt"), "cl\t" + (n - 1) + "\n");
-		GameHost host = Play.Boot("en", dir);
-		Assert.True(host.Click("btContinueSP"));
-		host.Wait(3);
-		Assert.Equal("level_" + n, Application.loadedLevelName);
-		Assert.True(host.Click("btPlayTutorial"));
-		host.Wait(4);
-		return host;
-	}
-
-	static List<T> Watch<T>(GameHost host, int frames, Func<T> look)
-	{
-		List<T> seen = new List<T>();
-		for (int i = 0; i < frames; i++)
-		{
-			host.Frames(1);
-			seen.Add(look());
-		}
-		return seen;
-	}
 
 	// Runs frames until done() holds (at most the given seconds); tells whether it did.
 	static bool Until(GameHost host, float seconds, Func<bool> done)
@@ -48,15 +22,6 @@ public class LevelsTests
 		return done();
 	}
 
-	// Holds the arrows toward the point (both axes, as a player steers diagonally); none when there.
-	static void Steer(Vector3 d)
-	{
-		Input.SetKey(KeyCode.RightArrow, d.x > 0.3f);
-		Input.SetKey(KeyCode.LeftArrow, d.x < -0.3f);
-		Input.SetKey(KeyCode.UpArrow, d.z > 0.3f);
-		Input.SetKey(KeyCode.DownArrow, d.z < -0.3f);
-	}
-
 	// Runs at the foe until within reach, then hits it (hit(): a punch, or the special move), until done() holds.
 	static bool Chase(GameHost host, float seconds, Func<Character> foe, Action hit, Func<bool> done)
 	{
@@ -66,13 +31,13 @@ public class LevelsTests
 			Character target = foe();
 			Vector3 d = target == null ? Vector3.zero : target.transform.position - Player.transform.position;
 			d.y = 0;
-			Steer(d.magnitude > 1.2f ? d : Vector3.zero);
+			Steer(d.magnitude > 1.2f ? d : Vector3.zero, 0.3f);
 			if (target == null || d.magnitude > 1.2f)
 				host.Frames(5);
 			else
 				hit();
 		}
-		Steer(Vector3.zero);
+		Steer(Vector3.zero, 0.3f);
 		host.Frames(1);
 		return done();
 	}
@@ -114,9 +79,9 @@ public class LevelsTests
 	static void WalkTo(GameHost host, float x)
 	{
 		float sign = Mathf.Sign(x - Player.transform.position.x);
-		Steer(new Vector3(sign, 0, 0));
+		Steer(new Vector3(sign, 0, 0), 0.3f);
 		Assert.True(Until(host, 5, () => (Player.transform.position.x - x) * sign >= 0));
-		Steer(Vector3.zero);
+		Steer(Vector3.zero, 0.3f);
 		host.Frames(1);
 	}
 
@@ -130,7 +95,7 @@ public class LevelsTests
 	[Fact]
 	public void JailDoorRattlesThenTheJailerSlamsItOpenAtSevenKillsAndFightsWithChainAndTornado()
 	{
-		GameHost host = Level(2);
+		GameHost host = AtLevel(2);
 		Animation door = GameObject.Find("jaildoor_left").animation;
 		Assert.Contains(true, Watch(host, 500, () => door.IsPlaying("jaildoor_shake_left")));
 		Assert.Null(Boss("BossJailer"));
@@ -154,7 +119,7 @@ public class LevelsTests
 	[Fact]
 	public void NpcsBeatThePianistHisBarDropsAndHisKnockOutFailsTheLevel()
 	{
-		GameHost host = Level(3);
+		GameHost host = AtLevel(3);
 		Character pianist = Npcs.ActiveNpcs.Single(n => n.IsPianist);
 		Assert.Contains("tfPianoEnergy: Pianist", host.Screen());
 		Input.SetKey(KeyCode.Z, true);
@@ -174,7 +139,7 @@ public class LevelsTests
 	[Fact]
 	public void CharactersLandingNearALampSwingIt()
 	{
-		GameHost host = Level(3);
+		GameHost host = AtLevel(3);
 		Lamp_Behaviour[] lamps = UnityEngine.Object.FindObjectsOfType<Lamp_Behaviour>();
 		Assert.DoesNotContain(lamps, l => l.animatedPart.animation.isPlaying);
 		Brawl(host, 30, () => lamps.Any(l => l.animatedPart.animation.isPlaying));
@@ -183,7 +148,7 @@ public class LevelsTests
 	[Fact]
 	public void BottlesFlyAcrossTheSaloonAndShatterOnAWall()
 	{
-		GameHost host = Level(3);
+		GameHost host = AtLevel(3);
 		ObjectsManager.WallData walls = Play.Find<ObjectsManager>("ObjectsManager").WallDatas;
 		FlyingBottle bottle = null;
 		Assert.True(Until(host, 15, () => (bottle = UnityEngine.Object.FindObjectsOfType<FlyingBottle>().FirstOrDefault(b => b.gameObject.active)) != null));
@@ -197,7 +162,7 @@ public class LevelsTests
 	[Fact]
 	public void SwingDoorsOpenForTheNpcWalkingIn()
 	{
-		GameHost host = Level(3);
+		GameHost host = AtLevel(3);
 		GameObject door = GameObject.Find("SaloonDoor");
 		Assert.False(door.animation.isPlaying);
 		Brawl(host, 30, () => Npcs.ActiveNpcs.Any(n => n.IsEntrance));
@@ -211,7 +176,7 @@ public class LevelsTests
 	[Fact]
 	public void NordistsAndSudistsTargetEachOther()
 	{
-		GameHost host = Level(4);
+		GameHost host = AtLevel(4);
 		Func<Character.CharacterClasses, Character.CharacterClasses, bool> targets = (who, whom) => Npcs.ActiveNpcs.Any(n =>
 			n.characterClass == who && n.NPC_AI_Behaviour.CurrentTarget != null && n.NPC_AI_Behaviour.CurrentTarget.CharacterRef != null
 			&& n.NPC_AI_Behaviour.CurrentTarget.CharacterRef.characterClass == whom);
@@ -222,7 +187,7 @@ public class LevelsTests
 	[Fact]
 	public void CannonSpotShowsAfterItsDelayShrinksAsTheBallFallsAndTheBlastKnocksCharactersDown()
 	{
-		GameHost host = Level(4);
+		GameHost host = AtLevel(4);
 		CannonSpot_Behaviour spot = null;
 		Assert.True(Until(host, 10, () => (spot = UnityEngine.Object.FindObjectsOfType<CannonSpot_Behaviour>().FirstOrDefault(s => s.gameObject.active)) != null));
 		Assert.False(spot.renderer.enabled);
@@ -248,7 +213,7 @@ public class LevelsTests
 	[Fact]
 	public void ShamanDancesUpHisCloudWhichStrikesTheCharactersBeneathIt()
 	{
-		GameHost host = Level(5);
+		GameHost host = AtLevel(5);
 		Renderer cloud = GameObject.FindGameObjectWithTag("ShamanCloud").GetComponentInChildren<Renderer>();
 		Assert.False(cloud.enabled);
 		Brawl(host, 90, () => Boss("BossIndian") != null);
@@ -260,12 +225,12 @@ public class LevelsTests
 		Assert.True(Until(host, 1.5f, () => {
 			Vector3 d = at - Player.transform.position;
 			d.y = 0;
-			Steer(d);
+			Steer(d, 0.3f);
 			if (cloud.enabled)
 				beneath = Npcs.ActiveNpcs.Concat(new[] { Player }).Where(c => c != shaman && (c.transform.position - at).magnitude < 1.5f).ToList();
 			return !cloud.enabled;
 		}));
-		Steer(Vector3.zero);
+		Steer(Vector3.zero, 0.3f);
 		host.Frames(1);
 		Assert.Contains(Player, beneath);
 		Assert.Contains(beneath, c => c.IsHeavyHit);
@@ -298,7 +263,7 @@ public class LevelsTests
 	[Fact]
 	public void KidnappersCarryTheGirlsOutTheFirstShowsAFlyerTheSecondFailsTheLevel()
 	{
-		GameHost host = Level(6);
+		GameHost host = AtLevel(6);
 		bool danger = false;
 		LetKidnappersCarryOut(host, 1, () => danger |= host.Screen().Contains("A girl is in danger!"));
 		Assert.True(danger);
@@ -313,7 +278,7 @@ public class LevelsTests
 	[Fact]
 	public void HittingTheKidnapperFreesTheGirlAndSheWalksBack()
 	{
-		GameHost host = Level(6);
+		GameHost host = AtLevel(6);
 		Character kidnapper = null;
 		Assert.True(Until(host, 10, () => (kidnapper = Npcs.ActiveNpcs.FirstOrDefault(n => n.IsGrabbingAGirl)) != null));
 		Character girl = kidnapper.grabbedRef.GetComponent<Character>();
@@ -328,7 +293,7 @@ public class LevelsTests
 	[Fact]
 	public void RainStopsUnderThePorchRoofAndInsideTheBarn()
 	{
-		GameHost host = Level(6);
+		GameHost host = AtLevel(6);
 		ParticleSystem rain = GameObject.Find("Rain").GetComponent<ParticleSystem>();
 		Assert.True(rain.isPlaying);
 		WalkTo(host, 9);
@@ -346,7 +311,7 @@ public class LevelsTests
 	[Fact]
 	public void FinalBossEntersAtElevenKillsAndFightsWithSlamAndRam()
 	{
-		GameHost host = Level(7);
+		GameHost host = AtLevel(7);
 		Assert.Equal(23, Foes(host));
 		Brawl(host, 90, () => Boss("BossFinal") != null);
 		Assert.True(Foes(host) <= 23 - 11);

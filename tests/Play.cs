@@ -1,5 +1,6 @@
 // Shared helpers of the tests: a fresh game per test, driven through the host as a player drives it.
 using System;
+using System.Collections.Generic;
 using System.IO;
 using UnityEngine;
 using Xunit;
@@ -29,8 +30,46 @@ public static class Play
 		return host;
 	}
 
+	// A new game whose saved progress is the given level (total score 1000), through Continue into its fight.
+	public static GameHost AtLevel(int level)
+	{
+		string dir = Directory.CreateTempSubdirectory("sb2").FullName;
+		File.WriteAllText(Path.Combine(dir, "playerprefs.txt"), "cl\t" + (level - 1) + "\nts\t1000\n");
+		GameHost host = Boot("en", dir);
+		Assert.True(host.Click("btContinueSP"));
+		host.Wait(3);
+		Assert.Equal("level_" + level, Application.loadedLevelName);
+		Assert.True(host.Click("btPlayTutorial"));
+		host.Wait(4);
+		return host;
+	}
+
 	public static T Find<T>(string tag) where T : Component
 	{
 		return GameObject.FindGameObjectWithTag(tag).GetComponent<T>();
+	}
+
+	public static Character Player { get { return Find<Character>("Player"); } }
+	public static NPCsManager Npcs { get { return Find<NPCsManager>("NPCsManager"); } }
+
+	// Runs frames, calling look() after each; returns what it recorded.
+	public static List<T> Watch<T>(GameHost host, int frames, Func<T> look)
+	{
+		List<T> seen = new List<T>();
+		for (int i = 0; i < frames; i++)
+		{
+			host.Frames(1);
+			seen.Add(look());
+		}
+		return seen;
+	}
+
+	// Holds the arrows toward d, each axis beyond the dead zone (none for a zero vector).
+	public static void Steer(Vector3 d, float dead)
+	{
+		Input.SetKey(KeyCode.LeftArrow, d.x < -dead);
+		Input.SetKey(KeyCode.RightArrow, d.x > dead);
+		Input.SetKey(KeyCode.DownArrow, d.z < -dead);
+		Input.SetKey(KeyCode.UpArrow, d.z > dead);
 	}
 }

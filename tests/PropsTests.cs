@@ -4,11 +4,10 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using Xunit;
+using static Play;
 
 public class PropsTests
 {
-	static Character Player { get { return Play.Find<Character>("Player"); } }
-	static NPCsManager Npcs { get { return Play.Find<NPCsManager>("NPCsManager"); } }
 	static SAB2_GameManager Game { get { return Play.Find<SAB2_GameManager>("GameManagers"); } }
 
 	static SAB2_Object Prop(string name)
@@ -19,15 +18,6 @@ public class PropsTests
 	static Vector3 Flat(Vector3 v)
 	{
 		return new Vector3(v.x, 0, v.z);
-	}
-
-	// Holds the arrows whose direction is within reach of d (the dead zone keeps a small sideways part unpressed).
-	static void Steer(Vector3 d, float dead)
-	{
-		Input.SetKey(KeyCode.LeftArrow, d.x < -dead);
-		Input.SetKey(KeyCode.RightArrow, d.x > dead);
-		Input.SetKey(KeyCode.DownArrow, d.z < -dead);
-		Input.SetKey(KeyCode.UpArrow, d.z > dead);
 	}
 
 	// Holds the arrows toward the spot, across first, then up or down, until the player stands on it.

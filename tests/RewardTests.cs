@@ -2,6 +2,7 @@ using System.IO;
 using System.Linq;
 using UnityEngine;
 using Xunit;
+using static Play;
 
 // The end of a level (issue 9): the reward, failed and final pages, the saved progress and the highscores.
 public class RewardTests
@@ -132,23 +133,6 @@ public class RewardTests
 		host.Wait(3);
 		Assert.Equal("level_2", Application.loadedLevelName);
 		Assert.Contains("tfScore: " + total, host.Screen());
-	}
-
-	// A fresh game whose saved progress is the given level, in its fight (Continue, the tutorial popup, Ready?/Brawl!).
-	static GameHost AtLevel(int level)
-	{
-		string dir = Directory.CreateTempSubdirectory("sb2").FullName;
-		Play.Boot(dataDir: dir);
-		PlayerPrefs.SetInt("cl", level - 1);
-		PlayerPrefs.SetInt("ts", 1000);
-		PlayerPrefs.Save();
-		GameHost host = Play.Boot(dataDir: dir);
-		Assert.True(host.Click("btContinueSP"));
-		host.Wait(3);
-		Assert.Equal("level_" + level, Application.loadedLevelName);
-		host.Click("btPlayTutorial");
-		host.Wait(4);
-		return host;
 	}
 
 	// The player's combo finisher reaches every foe on the floor (the hit PlayerCombatLogic sends), until the last one is down.
