@@ -52,16 +52,23 @@ public class Level1Tests
 		Character foe = Nearest();
 		Hat hat = foe.GetComponentInChildren<Hat>();
 		List<MovelistManager.MoveTypes> moves = new List<MovelistManager.MoveTypes>();
+		List<float> fxTurns = new List<float>();
 		for (int i = 0; i < 16; i++)
 		{
 			host.Press(KeyCode.X);
-			moves.AddRange(Watch(host, 8, () => Player.CurrentMovement.moveData.moveType));
+			moves.AddRange(Watch(host, 8, () => {
+				fxTurns.AddRange(UnityEngine.Object.FindObjectsOfType<ParticleSystem>().Where(p => p.name.Contains("Hit"))
+					.Select(p => Quaternion.Angle(Quaternion.identity, p.transform.localRotation)));
+				return Player.CurrentMovement.moveData.moveType;
+			}));
 		}
 		List<MovelistManager.MoveTypes> order = moves.Distinct().ToList();
 		Assert.Equal(new[] { MovelistManager.MoveTypes.attackOne, MovelistManager.MoveTypes.attackTwo, MovelistManager.MoveTypes.attackThree },
 			order.Where(m => m != MovelistManager.MoveTypes.none).Take(3));
 		Assert.True(foe.GetComponent<HealthManager>().HealthValue <= 160 - 100);
 		Assert.Null(hat.transform.parent);
+		// each hit effect is turned at random, anywhere in a whole turn
+		Assert.Contains(fxTurns, turn => turn > 20);
 	}
 
 	[Fact]

@@ -285,6 +285,11 @@ public class LevelsTests
 		Assert.True(Chase(host, 10, () => kidnapper, () => host.Press(KeyCode.X), () => !girl.IsGrabbed));
 		Assert.False(girl.IsGrabbed);
 		Assert.False(girl.girlIsOut);
+		// she gets up first, where she fell
+		Assert.True(girl.IsHeavyHit);
+		Vector3 fell = girl.transform.position;
+		Assert.DoesNotContain(false, Watch(host, 50, () => !girl.IsHeavyHit || girl.transform.position == fell));
+		Assert.False(girl.IsHeavyHit);
 		float away = (girl.transform.position - girl.startPosition).magnitude;
 		host.Wait(2);
 		Assert.True((girl.transform.position - girl.startPosition).magnitude < away);
@@ -315,7 +320,11 @@ public class LevelsTests
 		Assert.Equal(23, Foes(host));
 		Brawl(host, 90, () => Boss("BossFinal") != null);
 		Assert.True(Foes(host) <= 23 - 11);
-		List<MovelistManager.MoveTypes> attacks = BossAttacks(host, Boss("BossFinal"), 25);
+		// his voice lines outlast the gaps between his attacks: an attack with all his voices busy goes unvoiced
+		PlayerSounds voice = Boss("BossFinal").GetComponent<PlayerSounds>();
+		voice.bossSpecial1 = voice.bossSpecial2 = voice.bossSpecial3 = voice.finalBossCharge = new AudioClip("long", 30);
+		List<MovelistManager.MoveTypes> attacks = null;
+		Assert.Empty(Exceptions(() => attacks = BossAttacks(host, Boss("BossFinal"), 25)));
 		Assert.Contains(MovelistManager.MoveTypes.BossSlamAttack, attacks);
 		Assert.Contains(MovelistManager.MoveTypes.BossRamAttack, attacks);
 		Assert.True(attacks.IndexOf(MovelistManager.MoveTypes.BossRamAttack) < attacks.Count - 1);

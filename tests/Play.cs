@@ -2,6 +2,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -62,6 +63,18 @@ public static class Play
 			seen.Add(look());
 		}
 		return seen;
+	}
+
+	// Runs act with the game's log captured; returns the script exceptions it logged (the frame goes on after one).
+	public static string Exceptions(Action act)
+	{
+		TextWriter console = Console.Out;
+		StringWriter log = new StringWriter();
+		Console.SetOut(log);
+		Debug.Quiet = false;
+		try { act(); }
+		finally { Debug.Quiet = true; Console.SetOut(console); }
+		return string.Join("\n", log.ToString().Split('\n').Where(l => l.Contains("Exception")));
 	}
 
 	// Holds the arrows toward d, each axis beyond the dead zone (none for a zero vector).

@@ -125,7 +125,8 @@ public class CannonSpot_Behaviour : MonoBehaviour
     /// </summary>
     private void UpdateTime()
     {
-        timeCounter         -= TimeManager.Instance.MasterSource.DeltaTime;
+        if (DelayTimeHasElapsed())
+            timeCounter     -= TimeManager.Instance.MasterSource.DeltaTime;
         delayTimeCounter    -= TimeManager.Instance.MasterSource.DeltaTime;
     }
 

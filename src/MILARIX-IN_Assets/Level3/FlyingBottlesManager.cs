@@ -70,7 +70,7 @@ public class FlyingBottlesManager : MonoBehaviour
     protected List<int> materialsIndices;
 
     // Indicizza dalla lista il prossimo materiale da dare alla bottiglia
-    protected int nextBottleMaterialIndex;
+    protected int nextBottleMaterialIndex = -1;
 
     // "Enviroment" per accesso a variaibili di stato dati sul livello
     protected ObjectsManager objectsManager;

@@ -165,6 +165,8 @@ public class TimedExplosionsManager : MonoBehaviour
     protected void ReleaseFinishedExplosionsInPool(ExplosionsPool pool)
     {
         Asserts.Assert(pool != null, "TimedExplosionsManager.ReleaseFinishedExplosions() - The pool is null.");
+        if (pool == null)
+            return;
         
 		foreach (PoolObject poolObject in pool.pool)
         {

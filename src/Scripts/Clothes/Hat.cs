@@ -86,7 +86,7 @@ public class Hat : MonoBehaviour
 	protected void Spin()
 	{
 		var deltaTime = TimeManager.Instance.MasterSource.DeltaTime;
-		transform.RotateAroundLocal(transform.right, angularSpeed * deltaTime);
+		transform.RotateAroundLocal(Vector3.right, angularSpeed * deltaTime);
 	}
 	
 	protected void MoveHorizontally()

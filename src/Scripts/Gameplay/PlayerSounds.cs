@@ -275,6 +275,8 @@ public class PlayerSounds : MonoBehaviour {
 	
 	private void PlayBossSounds (BossSounds voiceType) {
 		AudioSource source = GetFreeSource(BossSource);
+		if(source == null)
+			return;
 		switch(voiceType) {
 		case BossSounds.BossLiferHit:
 		case BossSounds.SorcererStart:

@@ -1258,8 +1258,8 @@ public class BaseAnimations : MonoBehaviour {
             }
             else if (character.IsGirl) {
                 if (playerAnim["GirlGrabbedToIdle"].normalizedTime >= 1.0f) {
+                    character.gameObject.SendMessage("OnGirlGoBackToStartPos");
                 }
-                character.gameObject.SendMessage("OnGirlGoBackToStartPos");
                 return;
             }
             float normTimeTheshold = 0.52f;

@@ -78,7 +78,7 @@ public class NPC_AI_Behaviour : MonoBehaviour
         {
             hitByHuman = true;
         }
-        else if (character.IsBigBoss && currentTarget.IsHumanPlayer)
+        else if (character.IsBigBoss && currentTarget != null && currentTarget.IsHumanPlayer)
         {
             hitByHuman = (Random.Range(0, 1000) % 4 == 0);
         }
@@ -880,7 +880,11 @@ public class NPC_AI_Behaviour : MonoBehaviour
                     steeringAgentComp.m_maxSpeed = baseRunSpeed;
                 }
                 if (npcAIComp.currentTarget == null)
+                {
                     Debug.Log("null qui");
+                    npcAIComp.SendMessage("OnIdle");
+                    return;
+                }
                 if (npcAIComp.currentTarget.IsACharacter && !npcAIComp.currentTarget.CharacterRef.IsPianist)
                 {
                     randomRange = npcAIComp.wantedMovement.moveData.attackStartRange * 0.05f * (Random.Range(0, 1000) % 4 + 1);
@@ -1018,14 +1022,15 @@ public class NPC_AI_Behaviour : MonoBehaviour
         private void OnAttackEnter(AI_FSM self, float time)
         {
             navigationAgentComp.CancelActiveRequest();
-            wantedDirection = (npcAIComp.currentTarget.transform.position - npcAIComp.gameObject.transform.position).normalized;
             if (npcAIComp.currentTarget == null)
             {
                 Debug.Log("VUOTA NELLA ONATTACK");
             }
-            if (npcAIComp.currentTarget.IsHumanPlayer)
+            else
+                wantedDirection = (npcAIComp.currentTarget.transform.position - npcAIComp.gameObject.transform.position).normalized;
+            if (npcAIComp.currentTarget != null && npcAIComp.currentTarget.IsHumanPlayer)
                 npcAIComp.npcsManager.SendMessage("OnNotifyAttackPlayer");
-            if(npcAIComp.currentTarget.IsACharacter && npcAIComp.currentTarget.CharacterRef.IsPianist)
+            if(npcAIComp.currentTarget != null && npcAIComp.currentTarget.IsACharacter && npcAIComp.currentTarget.CharacterRef.IsPianist)
             {
                 npcAIComp.npcsManager.SendMessage("OnNotifyAttackPianist");
             }

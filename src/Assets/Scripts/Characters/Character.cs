@@ -640,7 +640,7 @@ public class Character : MonoBehaviour
 
         characterFx.head = null;
         characterFx.leftHand = null;
-        characterFx.leftHand = null;
+        characterFx.rightHand = null;
         characterFx.back = null;
 
         switch (characterClass)
@@ -669,6 +669,7 @@ public class Character : MonoBehaviour
     public bool ShouldThrowInWaterpost(out Vector3 toWaterpost)
     {
         toWaterpost = Vector3.forward;
+        willLaunchInWaterpost = false;
         // check if we are trying to throw toward a close waterpost
         if (closerWaterPost != null)
         {

@@ -25,8 +25,11 @@ public class CheatsManager : MonoBehaviour
 			TimeManager.Instance.MasterSource.TimeMultiplier = 0.1f;
 
 			// MASTER prevStuff
-			prevFixedDeltaTime = Time.fixedDeltaTime;
-			Time.fixedDeltaTime *= 0.1f;
+			if (prevFixedDeltaTime == 0)
+			{
+				prevFixedDeltaTime = Time.fixedDeltaTime;
+				Time.fixedDeltaTime *= 0.1f;
+			}
 		}
 		
 		if (Input.GetKeyDown("2"))
@@ -35,7 +38,9 @@ public class CheatsManager : MonoBehaviour
 
 			
 			// MASTER prev stuff
-			Time.fixedDeltaTime = prevFixedDeltaTime;
+			if (prevFixedDeltaTime > 0)
+				Time.fixedDeltaTime = prevFixedDeltaTime;
+			prevFixedDeltaTime = 0;
 		}
 		
 		if (Input.GetKeyDown("3"))

@@ -333,7 +333,7 @@ public class FlyerManager : MonoBehaviour
 	{
 		if (c.gameObject.tag != "Player" && (!c.IsPianist))
 		{
-			Vector2 dyingPos = mainCamera.WorldToScreenPoint(player.gameObject.transform.position - new Vector3(0,-1.3f,0));
+			Vector2 dyingPos = mainCamera.WorldToScreenPoint(c.gameObject.transform.position - new Vector3(0,-1.3f,0));
 			
 			if (!c.IsABoss && !c.IsBigBoss)
 				CreateFlyier(new Flyier(Flyier.FlyierType.Points100, String.Empty, (int)dyingPos.x, Screen.height - (int)dyingPos.y));

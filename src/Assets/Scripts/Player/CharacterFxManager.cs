@@ -120,7 +120,7 @@ public class CharacterFxManager : MonoBehaviour
 				fx.gameObject.SetActiveRecursively(true);
 
 				fx.transform.position = spawnPoint.TransformPoint(hitFx.offset) + Camera.main.transform.TransformDirection(hitFx.cameraOffset);
-				fx.transform.localRotation = Quaternion.Euler(Random.Range(0.0f, Mathf.PI * 2.0f), Random.Range(0.0f, Mathf.PI * 2.0f), Random.Range(0.0f, Mathf.PI * 2.0f));
+				fx.transform.localRotation = Quaternion.Euler(Random.Range(0.0f, 360.0f), Random.Range(0.0f, 360.0f), Random.Range(0.0f, 360.0f));
 
 				fx.Clear();
 

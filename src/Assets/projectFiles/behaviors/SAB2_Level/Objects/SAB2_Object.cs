@@ -40,6 +40,7 @@ public class SAB2_Object : MonoBehaviour {
 	protected bool rotationAxisForward;
 	protected float verticalAcceleration = -13.91f;
 	protected float downAcc;
+	protected float startDownAcc;
 	protected float verticalStartingSpeed = -2.8f;
 	protected float horizontalSpeed = 6.5f;
 	protected float rotationSpeed;
@@ -72,6 +73,7 @@ public class SAB2_Object : MonoBehaviour {
 			gameObject.collider.enabled = true;
 		}
 		launchStartTime = -1.0f;
+		downAcc = startDownAcc;
 		lastSplashCheckTime = -1.0f;
 		forcedLaunch = false;
 		aimedBy = null;
@@ -355,6 +357,7 @@ public class SAB2_Object : MonoBehaviour {
 		bonusManager = GameObject.FindGameObjectWithTag("GameManagers").GetComponent<BonusManager>();
 		fxManager = GameObject.FindGameObjectWithTag("GameManagers").GetComponent<EffectsManager>();
 		
+		startDownAcc = downAcc;
 		OnReset();
 	}
 	
