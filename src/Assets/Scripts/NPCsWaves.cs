@@ -62,7 +62,7 @@ public class NPCsWaves : MonoBehaviour
 	// Update is called once per frame
 	void Update() 
 	{
-		float elapsedTime = (float)TimeManager.Instance.MasterSource.TotalTime;
+		float elapsedTime = TimeManager.Instance.MasterSource.TotalTime;
 
 		if(nextCheckSpawnTime > 0.0f && 
 		   elapsedTime >= nextCheckSpawnTime) 
@@ -81,13 +81,13 @@ public class NPCsWaves : MonoBehaviour
 	{
 		yield return new WaitForEndOfFrame();		// Have to wait to get the right player position... in OnLevelStarted it is to soon !
 		npcsManager.StartSpawning();
-		CheckSpawnNpc((float)TimeManager.Instance.MasterSource.TotalTime);
+		CheckSpawnNpc(TimeManager.Instance.MasterSource.TotalTime);
 	}
 	
 	private void OnLevelStarted()
 	{	
 		killCount = 0;	
-		int realEnemiesCount = 0;
+		int nonEnemiesCount = 0;
 		nextCheckSpawnTime = -1.0f;
 		interfaces = GameObject.FindGameObjectWithTag("Interface").GetComponent<SAB2_Interface>();		
 	
@@ -157,7 +157,7 @@ public class NPCsWaves : MonoBehaviour
 				};
 				break;
 			case "level_3":		// Saloon
-				realEnemiesCount = 1;
+				nonEnemiesCount = 1;
 				levelWave = new List<WaveItem>()
 				{
 					// First step, generate 5 wilds
@@ -251,7 +251,7 @@ public class NPCsWaves : MonoBehaviour
 				};
 				break;
 			case "level_6":	// Ranch: The Girl
-				realEnemiesCount = 2;
+				nonEnemiesCount = 2;
 				levelWave = new List<WaveItem>()
 				{
 					new WaveItem(Character.CharacterClasses.Girl, AiSpawnPosition.World, new Vector3(4f, 0.0f, -9.227465f), AiTarget.None, AiItemAction.None, 0),
@@ -307,7 +307,7 @@ public class NPCsWaves : MonoBehaviour
 				levelWave = new List<WaveItem>();
 				break;
 		}
-		totalEnemiesCount = levelWave.Count - realEnemiesCount; // Total enemies = wave count without some enemies (saloon fight & ranch fight)
+		totalEnemiesCount = levelWave.Count - nonEnemiesCount; // Total enemies = wave count without some enemies (saloon fight & ranch fight)
 
 		StartCoroutine(SpawnFirstEnemies());
 	}
@@ -316,7 +316,7 @@ public class NPCsWaves : MonoBehaviour
 	{
 		if(whoIsDead.IsHumanPlayer == true) return;
 		
-		float elapsedTime = (float)TimeManager.Instance.MasterSource.TotalTime;
+		float elapsedTime = TimeManager.Instance.MasterSource.TotalTime;
 
 		killCount++;
 		totalEnemiesCount--;

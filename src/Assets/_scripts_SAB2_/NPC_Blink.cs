@@ -24,8 +24,7 @@ public class NPC_Blink : MonoBehaviour
 	}
 	
 	private void StartBlinking(){
-        float t = TimeManager.Instance.MasterSource.TotalTime;
-            blinkTimer = t;
+            blinkTimer = TimeManager.Instance.MasterSource.TotalTime;
             totalBlinkTime = blinkTimer;
             startBlinkTime = blinkTimer;
 	}

@@ -336,7 +336,7 @@ public class NPCsManager : MonoBehaviour
 					NPCsWaves.AiSpawnPosition.Fake,
 					new Vector3(4.205655f,0,-2.806522f),
 					NPCsWaves.AiTarget.Player,NPCsWaves.AiItemAction.None,1);
-				Character lastCharacter = SpawnNpc(lateCowboyItem);
+				SpawnNpc(lateCowboyItem);
 			}
         }
     }

@@ -1351,7 +1351,6 @@ public class BaseAnimations : MonoBehaviour {
             actionTaken = false;
         }
         void OnEvadeExec(AnimationsFSM self, float time) {
-            float tt = TimeManager.Instance.MasterSource.TotalTime;
             if (playerAnim["EvadeLeftCharge"].normalizedTime >= 1f) {
                 playerAnimComp.SendMessage("OnAttack");
             }
