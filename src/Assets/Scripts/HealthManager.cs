@@ -120,7 +120,7 @@ public class HealthManager : MonoBehaviour
 
     void OnNotifyHitHealthBar(MovelistManager.HitData hitData)
     {
-        float length = hitData.moveData.damage;
+        float damage = hitData.moveData.damage;
         float now = TimeManager.Instance.MasterSource.TotalTime;
 
         if (isPlayer)
@@ -132,40 +132,40 @@ public class HealthManager : MonoBehaviour
                 switch (Application.loadedLevelName)
                 {
                     case "level_1":
-                        length = 6;
+                        damage = 6;
                         break;
                     case "level_2":
-                        length = 7;
+                        damage = 7;
                         break;
                     case "level_3":
-                        length = 8;
+                        damage = 8;
                         break;
                     case "level_4":
-                        length = 9;
+                        damage = 9;
                         break;
                     case "level_5":
-                        length = 10;
+                        damage = 10;
                         if (hitData.hitByWho == null)
                         {
-                            length = 20;
+                            damage = 20;
                         }
                         break;
                     case "level_6":
-                        length = 11;
+                        damage = 11;
                         break;
                     case "level_7":
-                        length = 12;
+                        damage = 12;
                         break;
                 }
                 /* si me disparan los chicarrones, pupa extra pa mi */
                 if ((hitData.hitByWho != null) && (hitData.hitByWho.IsBigBoss))
                 {
-                    length += 5;
+                    damage += 5;
                 }
             }
             if (gameManager.GameState!=SAB2_GameManager.GameStates.Running)
             {
-                length = 100;
+                damage = 100;
             }
         }
         else if (character.IsPianist)
@@ -173,36 +173,36 @@ public class HealthManager : MonoBehaviour
             /* si me pegan en 0.15 segundos, lo trato como uno solo */
             if ((now - pianistLastHitTime) > 0.15)
             {
-                length = 9;
+                damage = 9;
                 pianistLastHitTime = now;
             }
             else
             {
-                length = 0;
+                damage = 0;
             }
         }
         /* si llegaron de una fuente distinta al player, solo nos afectan
             * los objetos que nos lancen */
         else if (hitData.hitByWho == null)
         {
-            length = 0;
+            damage = 0;
         }
         else if (!hitData.hitByWho.IsHumanPlayer)
         {
-            length = 0;
+            damage = 0;
             if ((hitData.moveData.moveType == MovelistManager.MoveTypes.NPCThrowBigObject) ||
                 (hitData.moveData.moveType == MovelistManager.MoveTypes.NPCThrowSmallObject))
             {
-                length = 20;
+                damage = 20;
                 /* con la vida a 20 o menos, no me afecta */
-                if (healthValue <= length)
+                if (healthValue <= damage)
                 {
-                    length = 0;
+                    damage = 0;
                 }
             }
         }
 
-        healthValue -= length;
+        healthValue -= damage;
         healthValue = Mathf.Clamp(healthValue, 0, maxHealthValue);
 
         if ((!isPlayer) && (!character.IsPianist))

@@ -377,9 +377,9 @@ public class Character : MonoBehaviour
             
         toCenter /= dist;
 
-        float f = SBS.Math.SBSEasing.EaseOutQuad(Mathf.Max(0f, 4f - dist), 16.0f, -12.0f, 4f);
+        float speed = SBS.Math.SBSEasing.EaseOutQuad(Mathf.Max(0f, 4f - dist), 16.0f, -12.0f, 4f);
 	
-		forcedVelocity = toCenter * f;
+		forcedVelocity = toCenter * speed;
 
 		if (dist < 0.33f)
 		{
@@ -403,7 +403,7 @@ public class Character : MonoBehaviour
     
 
 
-        float dt = TimeManager.Instance.MasterSource.TotalTime;
+        float now = TimeManager.Instance.MasterSource.TotalTime;
         bool isBossSpecialAttacking = CurrentMovement.moveData.moveType == MovelistManager.MoveTypes.BossChainAttack || CurrentMovement.moveData.moveType == MovelistManager.MoveTypes.BossSlamAttack;
         bool isCharginAttack = animComp.IsAttackChargeEnd();
         bool isInReturn = (animComp.IsAttackReturn() && !isBossSpecialAttacking) || animComp.IsGrabFailed() || animComp.IsHitReturn();
@@ -433,7 +433,7 @@ public class Character : MonoBehaviour
 		else if (isInReturn)
 		{
 			// return
-			characterVelocity = Vector3.MoveTowards(characterVelocity, Vector3.zero, 0.0046f * dt);
+			characterVelocity = Vector3.MoveTowards(characterVelocity, Vector3.zero, 0.0046f * now);
 		}
 
 		else if (IsHumanPlayer)
@@ -453,17 +453,15 @@ public class Character : MonoBehaviour
 
         if (animComp.IsGrabbedStart())
         {
-            Vector3 offset = grabbedBy.transform.position + grabbedOffsetStart;
+            Vector3 grabbedStartPos = grabbedBy.transform.position + grabbedOffsetStart;
             
-            transform.position = Vector3.MoveTowards(transform.position, offset, dt * 2.8f);
+            transform.position = Vector3.MoveTowards(transform.position, grabbedStartPos, dt * 2.8f);
             transform.localRotation = Quaternion.RotateTowards(transform.localRotation, grabbedBy.transform.localRotation * Quaternion.Euler(0, -180, 0), dt * 420f);
 
             setAnchorOffset = false;
         }
         else
         {
-            Vector3 currPos = transform.position;
-
             Vector3 anchorOffset = grabbedBy.grabAnchorTr.position - grabbedBy.transform.position + new Vector3(0, -2f, 0f) + extraOffsetAnchor;
             transform.position = grabbedBy.transform.position + anchorOffset;
 
@@ -711,8 +709,8 @@ public class Character : MonoBehaviour
 
     void OnNotifyHit(MovelistManager.HitData hitData)
     {
-        float dt = TimeManager.Instance.MasterSource.TotalTime;
-        bool isDeadP = healthManager.HealthValue <= 0;
+        float now = TimeManager.Instance.MasterSource.TotalTime;
+        bool wasDead = healthManager.HealthValue <= 0;
 
         if (isInvul)
             return;
@@ -726,7 +724,7 @@ public class Character : MonoBehaviour
             hitData.moveData.moveType == MovelistManager.MoveTypes.throwAnNPC
         );
 
-        if (dt - lastBossHeavyChangeTime < 0.3f && isBossMove && !isDeadP)
+        if (now - lastBossHeavyChangeTime < 0.3f && isBossMove && !wasDead)
         {
             return;
         }
@@ -779,7 +777,7 @@ public class Character : MonoBehaviour
 
         if (isBossMove)
         {
-            lastBossHeavyChangeTime = dt;
+            lastBossHeavyChangeTime = now;
         }
 
         // make the girl sad for now
@@ -797,7 +795,7 @@ public class Character : MonoBehaviour
 
         isDead = healthManager.HealthValue <= 0;
 
-        if (isDead && !isDeadP)
+        if (isDead && !wasDead)
         {
             LevelRoot.Instance.BroadcastMessage("OnNotifyDeath", this);
 
@@ -915,7 +913,7 @@ public class Character : MonoBehaviour
                 break;
 
             case MovelistManager.HitAnimationTypes.Heavy:
-                float fw = Mathf.Max(0.75f, hitData.moveData.hitPushForce);
+                float pushForce = Mathf.Max(0.75f, hitData.moveData.hitPushForce);
 
                 if (closerWaterPost != null)
                 {
@@ -930,13 +928,13 @@ public class Character : MonoBehaviour
                     }
                     else
                     {
-                        forcedVelocity = hitData.hitDirection * fw;
+                        forcedVelocity = hitData.hitDirection * pushForce;
                         currentMovement.forcedDirection = -hitData.hitDirection;
                     }
                 }
                 else
                 {
-                    forcedVelocity = hitData.hitDirection * fw;
+                    forcedVelocity = hitData.hitDirection * pushForce;
                     currentMovement.forcedDirection = -hitData.hitDirection;
                 }
 

@@ -52,12 +52,11 @@ public class CharacterFx : MonoBehaviour
 			return;
 		}
 	
-		bool spawnSuccess = fxManager.PlayCharacterFx(chara, this, fx);
+		fxManager.PlayCharacterFx(chara, this, fx);
 	}
 	
 	private void OnNotifyHasBlocked(MovelistManager.HitData hitData)
 	{
-		string fx = "Block";
-		bool spawnSuccess = fxManager.PlayCharacterFx(chara, this, fx);
+		fxManager.PlayCharacterFx(chara, this, "Block");
 	}
 }
