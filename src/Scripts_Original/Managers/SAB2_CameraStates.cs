@@ -178,9 +178,9 @@ public class SAB2_CameraStates : MonoBehaviour {
 		}
 
 		
-		bool anyCondition =  Application.loadedLevelName != "level_3" && Application.loadedLevelName != "level_4" && Application.loadedLevelName != "level_6";
-		anyCondition = anyCondition && !actionTakenTwo;
-		if(anyCondition)
+		bool defeatInfoPending =  Application.loadedLevelName != "level_3" && Application.loadedLevelName != "level_4" && Application.loadedLevelName != "level_6";
+		defeatInfoPending = defeatInfoPending && !actionTakenTwo;
+		if(defeatInfoPending)
 		{
 			if (curTime > nextActionTime  &&  nextActionTime > 0.0f)
 			{

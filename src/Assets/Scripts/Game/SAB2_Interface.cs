@@ -907,7 +907,7 @@ public class SAB2_Interface : FiniteStateMachine
 		float roundTime = gameManager.GameplayTime;
 		int roundEnergy = (int)interfaceHealthValue; //value has already been divided by 100  
 		
-		int energyScore = (int)roundEnergy * 20;
+		int energyScore = roundEnergy * 20;
 		int timeSavedScore = (int)roundTime * 4;
 		int totalScore = roundScore + timeSavedScore + energyScore;
 		
@@ -1637,7 +1637,7 @@ public class SAB2_Interface : FiniteStateMachine
 		resumeGirlAlert = false;
         energyLowSent = false;
 		
-		mcIngame = new MovieClip("Flash/saloon_brawl_2.swf:mcIngameClass");
+		mcIngame = new MovieClip(SAB2_Interface.SWFPath + "mcIngameClass");
 		
 		InitIngameNavBarButtons(mcIngame);
 

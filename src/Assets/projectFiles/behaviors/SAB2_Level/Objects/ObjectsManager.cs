@@ -19,8 +19,7 @@ public class ObjectsManager : MonoBehaviour {
 	public WallData WallDatas { get { return wallDatas; } }
 
 	public List<SAB2_Object> GetActiveObjects(){
-		List<SAB2_Object> retList = new List<SAB2_Object>(levelObjects);
-		return retList;
+		return new List<SAB2_Object>(levelObjects);
 	}
 
 	public SAB2_Object GetCloserActiveObjectInRange(float maxDistance, float maxAngle, Character character, bool includeBottles){
@@ -39,7 +38,7 @@ public class ObjectsManager : MonoBehaviour {
 				float currentAngle = Vector3.Angle(character.transform.forward, currentObjDir);
 				float objDist = currentObjDir.magnitude;
 				if(objDist < maxDistance && currentAngle < currentMaxAngle){
-					retObj = item as SAB2_Object;
+					retObj = item;
 					currentMaxAngle = currentAngle;
 				}
 			}
@@ -60,7 +59,7 @@ public class ObjectsManager : MonoBehaviour {
 			float currentAngle = Vector3.Angle(character.transform.forward, currentObjDir);
 			float objDist = currentObjDir.magnitude;
 			if(objDist < maxDistance && currentAngle < currentObjMaxAngle){
-				retObj = item as SAB2_Object;
+				retObj = item;
 				currentObjMaxAngle = currentAngle;
 			}
 		}
@@ -81,7 +80,7 @@ public class ObjectsManager : MonoBehaviour {
 				float currentAngle = Vector3.Angle(character.transform.forward, currentObjDir);
 				float objDist = currentObjDir.magnitude;
 				if(objDist < maxDistance && currentAngle < maxAngle){
-					retObj = item as SAB2_Object;
+					retObj = item;
 					maxAngle = currentAngle;
 				}
 			}
@@ -104,9 +103,9 @@ public class ObjectsManager : MonoBehaviour {
 			currentObjPosition.y = 0;
 			float objDist = currentObjPosition.magnitude;
 			if(objDist < 6.5f){
-				closerList.Add(item as SAB2_Object);
+				closerList.Add(item);
 			} else {
-				restOfObjects.Add(item as SAB2_Object);
+				restOfObjects.Add(item);
 			}
 		}
 		
@@ -117,9 +116,9 @@ public class ObjectsManager : MonoBehaviour {
 				currentObjPosition.y = 0;
 				float objDist = currentObjPosition.magnitude;
 				if(objDist < 6.5f){
-					closerList.Add(item as SAB2_Object);
+					closerList.Add(item);
 				} else {
-					restOfObjects.Add(item as SAB2_Object);
+					restOfObjects.Add(item);
 				}
 			} 
 		}
@@ -135,7 +134,7 @@ public class ObjectsManager : MonoBehaviour {
 		}
 		
 		if(retObj != null){
-			retObj.SendMessage("OnAimedBy", (Character)npc);
+			retObj.SendMessage("OnAimedBy", npc);
 		}
 		return retObj;
 	}

@@ -384,7 +384,7 @@ public class SAB2_Object : MonoBehaviour {
 			objectsManager.SendMessage("CheckBottlesOnTables", this);
 			
 			bonusManager.SendMessage("CreateBonus", gameObject.transform.position);
-			LevelRoot.Instance.BroadcastMessage("OnStartSwinging", (Vector3)transform.position, SendMessageOptions.DontRequireReceiver);
+			LevelRoot.Instance.BroadcastMessage("OnStartSwinging", transform.position, SendMessageOptions.DontRequireReceiver);
 			
 		}
 		
