@@ -191,9 +191,7 @@ public class CannonSpot_Behaviour : MonoBehaviour
     /// </summary>
     protected void MoveToRealPos()
     {
-        Vector3 actual_translation = CompletionPerc * CompletionPerc * (targetPos - startPos) + startPos;
-
-		transform.position = actual_translation;
+		transform.position = CompletionPerc * CompletionPerc * (targetPos - startPos) + startPos;
     }
 	
     protected bool IsTimeToExplode()

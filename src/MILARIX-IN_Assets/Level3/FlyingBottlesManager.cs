@@ -279,10 +279,10 @@ public class FlyingBottlesManager : MonoBehaviour
         float half_x        = (wallRef.leftX + wallRef.rightX) / 2f;
         float half_z        = (wallRef.bottomZ + wallRef.topZ) / 2f;
 
-        float leakedWidth   = (wallRef.rightX - wallRef.leftX) / levelWidthDivisions;
+        float divisionWidth = (wallRef.rightX - wallRef.leftX) / levelWidthDivisions;
 
-        float divL          = (wallRef.rightX + wallRef.leftX - leakedWidth) / 2;
-        float divR          = (wallRef.rightX + wallRef.leftX + leakedWidth) / 2;
+        float divL          = (wallRef.rightX + wallRef.leftX - divisionWidth) / 2;
+        float divR          = (wallRef.rightX + wallRef.leftX + divisionWidth) / 2;
 
         if (playerPos.z < half_z)				// siamo in basso
         {
@@ -379,9 +379,8 @@ public class FlyingBottlesManager : MonoBehaviour
             int fromIndex = Random.Range(i + 1, materialsIndices.Count);
 
             int tmp = materialsIndices[i];
-            int actual_i = materialsIndices[fromIndex];
 
-            materialsIndices[i] = actual_i;
+            materialsIndices[i] = materialsIndices[fromIndex];
             materialsIndices[fromIndex] = tmp;
         }
     }

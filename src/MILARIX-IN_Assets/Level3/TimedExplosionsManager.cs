@@ -263,12 +263,12 @@ public class TimedExplosionsManager : MonoBehaviour
         /// </summary>
         public GameObject GetFree()
         {
-            foreach (PoolObject bottle in pool)
+            foreach (PoolObject poolObject in pool)
             {
-                if (bottle.isFree)
+                if (poolObject.isFree)
                 {
-                    bottle.isFree = false;
-                    return bottle.Object;
+                    poolObject.isFree = false;
+                    return poolObject.Object;
                 }
             }
 
@@ -280,11 +280,11 @@ public class TimedExplosionsManager : MonoBehaviour
         /// </summary>
         public void SetFree(GameObject freedObj)
         {
-            foreach (PoolObject bottle in pool)
+            foreach (PoolObject poolObject in pool)
             {
-                if (bottle.Object == freedObj)
+                if (poolObject.Object == freedObj)
                 {
-                    bottle.isFree = true;
+                    poolObject.isFree = true;
                     return;
                 }
             }

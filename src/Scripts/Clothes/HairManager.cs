@@ -130,8 +130,7 @@ public class HairManager : MonoBehaviour
 	{
 		if(pool == null) return null;
 		
-		GameObject hair = pool.GetFree();
-		return hair;
+		return pool.GetFree();
 	}
 	
 	protected void OnHairReleased(GameObject hair)

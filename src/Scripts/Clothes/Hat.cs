@@ -98,8 +98,8 @@ public class Hat : MonoBehaviour
 	
 	protected Vector3 GetNewHorizontalPos()
 	{
-		var pos = horizontalSpeed * elapsedTime;
-		return horizontalFallPosition + horizontalMoveDirection * pos;
+		var distance = horizontalSpeed * elapsedTime;
+		return horizontalFallPosition + horizontalMoveDirection * distance;
 	}
 	
 	protected void MoveVertically()

@@ -220,8 +220,7 @@ public class HatManager : MonoBehaviour
 	
 		if(poolsDictionary.TryGetValue(type, out pool))
 		{
-			GameObject hat = GetUnusedHat(pool);
-			return hat;
+			return GetUnusedHat(pool);
 		}
 		
 		return null;
@@ -231,8 +230,7 @@ public class HatManager : MonoBehaviour
 	{
 		if(pool == null) return null;
 		
-		GameObject hat = pool.GetFreeHat();
-		return hat;
+		return pool.GetFreeHat();
 	}
 	
 	protected void HatOnGround(GameObject hat)
