@@ -114,7 +114,7 @@ public class PlayerSounds : MonoBehaviour {
 	
 	void OnAttackCharge(){
 		MovelistManager.Movement movement = charRef.CurrentMovement;
-		bool recive;
+		bool playGrunt;
 		switch(movement.moveData.moveType){
 			
 		case MovelistManager.MoveTypes.BossAxeAttack:
@@ -141,11 +141,11 @@ public class PlayerSounds : MonoBehaviour {
 			break;
 		case MovelistManager.MoveTypes.NPCPunchAttack:
 			if(charRef.NPC_AI_Behaviour.CurrentTarget.IsHumanPlayer){
-				recive = Random.Range(0,1000) % 3 == 0;
+				playGrunt = Random.Range(0,1000) % 3 == 0;
 			}else{
-				recive = Random.Range(0,1000) % 7 == 0;
+				playGrunt = Random.Range(0,1000) % 7 == 0;
 			}
-			if(recive){
+			if(playGrunt){
 				PlayPlayerVoice(PlayerVoicesType.Grunt);
 			}
 			break;

@@ -56,16 +56,16 @@ public class CheatsManager : MonoBehaviour
 
 		if (Input.GetKeyDown("5"))
 		{
-			MovelistManager.Movement randomMovement = new MovelistManager.Movement();
+			MovelistManager.Movement blockMovement = new MovelistManager.Movement();
 			
-			randomMovement.moveData = movelistManager.GetMoveData(MovelistManager.MoveTypes.block);
-			randomMovement.forcedDirection = transform.forward;
+			blockMovement.moveData = movelistManager.GetMoveData(MovelistManager.MoveTypes.block);
+			blockMovement.forcedDirection = transform.forward;
 			
 			GameObject[] targetArrows = GameObject.FindGameObjectsWithTag("ArrowsContainer");
 			
 			foreach (GameObject actor in targetArrows)
 			{	
-				actor.SendMessage("OnExecuteMovement", randomMovement);
+				actor.SendMessage("OnExecuteMovement", blockMovement);
 			}
 		}
 
