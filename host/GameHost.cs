@@ -1,4 +1,4 @@
-// The start: runs the game's frames at a fixed step and feeds it keys and clicks, as Unity's player did.
+// Runs the game's frames at a fixed step and feeds it keys and clicks, as Unity's player did.
 using System;
 using System.Globalization;
 using System.IO;

@@ -1,4 +1,4 @@
-// The start: the level scenes level_1 ... level_7, built as their Unity scenes held them (blank art).
+// The level scenes level_1 ... level_7, built as their Unity scenes held them (blank art).
 using System;
 using UnityEngine;
 using DALTETEC.Core;

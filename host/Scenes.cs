@@ -1,4 +1,4 @@
-// The start: Unity's part only. Builds the boot scene and the level scenes (objects, tags, child nodes and the
+// Unity's part only. Builds the boot scene and the level scenes (objects, tags, child nodes and the
 // inspector values the game's scripts look up; blank art), as the Unity editor's scenes did.
 using System;
 using System.Collections.Generic;

@@ -1,4 +1,4 @@
-// The start: each level's own pieces (jail door, saloon props, the cannon, the shaman's cloud, the girls' exits, the rain),
+// Each level's own pieces (jail door, saloon props, the cannon, the shaman's cloud, the girls' exits, the rain),
 // built as their Unity scenes held them (blank art). Level 1 and level 7 have none beyond the common scene and their roster.
 using System.Collections.Generic;
 using UnityEngine;

@@ -5,7 +5,7 @@ using UnityEngine;
 using Xunit;
 using static Play;
 
-// Level 1's fight (issue 7), played through the host's scenes with the player's keys.
+// Level 1's fight, played through the host's scenes with the player's keys.
 public class Level1Tests
 {
 

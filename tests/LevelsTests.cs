@@ -7,7 +7,7 @@ using UnityEngine;
 using Xunit;
 using static Play;
 
-// Levels 2 to 7 and their specials (issue 10), each reached as a player does: saved progress, then Continue.
+// Levels 2 to 7 and their specials, each reached as a player does: saved progress, then Continue.
 public class LevelsTests
 {
 

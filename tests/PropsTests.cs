@@ -1,4 +1,4 @@
-// Props, bonuses and the water trough in level 1 (issue 8), played through the host's scenes with the player's keys.
+// Props, bonuses and the water trough in level 1, played through the host's scenes with the player's keys.
 using System;
 using System.Collections.Generic;
 using System.Linq;

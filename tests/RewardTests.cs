@@ -4,7 +4,7 @@ using UnityEngine;
 using Xunit;
 using static Play;
 
-// The end of a level (issue 9): the reward, failed and final pages, the saved progress and the highscores.
+// The end of a level: the reward, failed and final pages, the saved progress and the highscores.
 public class RewardTests
 {
 	[Fact]

@@ -3,7 +3,7 @@ using System.IO;
 using DALTETEC.Core;
 using Xunit;
 
-// The start page (issue 6) and the way into level 1.
+// The start page and the way into level 1.
 public class StartTests
 {
 	[Fact]
