@@ -53,7 +53,7 @@ public class PlayerCombatLogic : MonoBehaviour
 		float angle = currentMovement.moveData.angle;
 		
 		// special move target boolean
-		bool isSpecialMoveOneReturn = (currentMovement.moveData.moveType == MovelistManager.MoveTypes.specialMoveOne ||
+		bool isSpecialMove = (currentMovement.moveData.moveType == MovelistManager.MoveTypes.specialMoveOne ||
 								currentMovement.moveData.moveType == MovelistManager.MoveTypes.specialMoveTwo);
 		
 		currentHitType = MovelistManager.HitTypes.Miss;
@@ -71,7 +71,7 @@ public class PlayerCombatLogic : MonoBehaviour
 			{				
 				SAB2_Object closerBottle = objectsManager.GetCloserBottle( currentMovement.moveData.range,character );
 
-				if ( (UnityEngine.Object) closerBottle != null )
+				if ( closerBottle != null )
 				{
 					// hasGrabbedObject should be a character script message
 					// but this way we can re-use the existing code
@@ -108,7 +108,7 @@ public class PlayerCombatLogic : MonoBehaviour
 																		character,
 																		false );
 
-					if ( (UnityEngine.Object)closerObjet != null )
+					if ( closerObjet != null )
 					{
 						transform.gameObject.SendMessage( "OnNotifyHasGrabbedObject", closerObjet );
 					}
@@ -126,7 +126,7 @@ public class PlayerCombatLogic : MonoBehaviour
 		{			
 			// cannot hit Characters in the hit safe state
 			bool cannotHit;
-			if(isSpecialMoveOneReturn)
+			if(isSpecialMove)
 				cannotHit = npc.IsHeavyHitSafe || npc.IsGrabbed || npc.IsDead || npc.IsPianist || npc.IsGirl;
 			else
 				cannotHit = npc.IsHeavyHitSafe || (npc.IsAttacking&& !npc.IsBigBoss) || npc.IsGrabbed || npc.IsDead || npc.IsGirl;
@@ -139,9 +139,9 @@ public class PlayerCombatLogic : MonoBehaviour
 				continue;
 				
 			Vector3 toTarget = (npc.transform.position-character.transform.position).normalized;
-			float dot = Vector3.Angle(transform.forward,toTarget);
+			float angleToTarget = Vector3.Angle(transform.forward,toTarget);
 			
-			if(dot <= angle || npc.distanceToPlayer < 0.5f)
+			if(angleToTarget <= angle || npc.distanceToPlayer < 0.5f)
 			{
 				// create the hit data struct
 				MovelistManager.HitData hitData = new MovelistManager.HitData();				
@@ -327,8 +327,8 @@ public class PlayerCombatLogic : MonoBehaviour
 			if(distance > splashData.moveData.range)
 				continue;
 				
-			float dot = Vector3.Angle(-thrownCharacter.transform.forward,toTarget);
-			if(dot < splashData.moveData.angle)
+			float angleToTarget = Vector3.Angle(-thrownCharacter.transform.forward,toTarget);
+			if(angleToTarget < splashData.moveData.angle)
 			{
 				// create the hit data struct
 				MovelistManager.HitData hitData = new MovelistManager.HitData();
@@ -534,14 +534,14 @@ public class PlayerCombatLogic : MonoBehaviour
 		// forcing physical attacks only to hit npc cowboys since
 		// they can avoid attacks and we can confuse the player about being hit or not
 		
-		bool allowBarkeeps = !(moveData.moveType == MovelistManager.MoveTypes.grab) || character.IsHumanPlayer;
+		bool excludeGirls = !(moveData.moveType == MovelistManager.MoveTypes.grab) || character.IsHumanPlayer;
 				
         foreach(Character npcTmp in npcsManager.ActiveNpcs)
 		{
 			bool cannotGrab = moveData.moveType == MovelistManager.MoveTypes.grab && !npcTmp.CanBeGrabbed;
 			bool tooFar = npcTmp.distanceToPlayer > range;
 			
-			if(cannotGrab || tooFar || npcTmp.IsHeavyHitSafe|| npcTmp.IsGrabbed || npcTmp.IsDead || npcTmp.IsPianist || ( npcTmp.IsGirl && allowBarkeeps ))
+			if(cannotGrab || tooFar || npcTmp.IsHeavyHitSafe|| npcTmp.IsGrabbed || npcTmp.IsDead || npcTmp.IsPianist || ( npcTmp.IsGirl && excludeGirls ))
 				continue;
 			
 			npcsInRange.Add(npcTmp);
@@ -578,10 +578,10 @@ public class PlayerCombatLogic : MonoBehaviour
 		
 		foreach(Character npc in npcsManager.ActiveNpcs)
 		{
-			bool isNotInSameFaction = npc.characterClass != enemyClass && enemyClass != Character.CharacterClasses.Player && !humanPlayerRef.IsDead;
+			bool isNotEnemyFaction = npc.characterClass != enemyClass && enemyClass != Character.CharacterClasses.Player && !humanPlayerRef.IsDead;
 			
 			if((npc.IsGrabbed && npc.myGrabbableItem == fromNpc.grabbedRef) ||
-				(npc == fromNpc || npc.IsDead || npc.IsEntrance || npc.IsPianist || isNotInSameFaction))
+				(npc == fromNpc || npc.IsDead || npc.IsEntrance || npc.IsPianist || isNotEnemyFaction))
 				continue;
 			
 			npcsInRange.Add(npc);
@@ -687,7 +687,7 @@ public class PlayerCombatLogic : MonoBehaviour
 																			  90,
 																			  character,
 																			  false );
-					if ( (UnityEngine.Object) item != null )
+					if ( item != null )
 					{
 						mm.forcedDirection = (item.transform.position - character.transform.position).normalized;
 	
@@ -829,7 +829,7 @@ public class PlayerCombatLogic : MonoBehaviour
 																					     mm.moveData.angle,
 																					     character,
 																						 true );
-					if ( (UnityEngine.Object)closerObject != null )
+					if ( closerObject != null )
 					{
 						Debug.Log( "closer object is" + closerObject.objectType );
 						mm.forcedDirection = (closerObject.transform.position - character.transform.position).normalized;

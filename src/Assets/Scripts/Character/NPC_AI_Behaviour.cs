@@ -69,32 +69,32 @@ public class NPC_AI_Behaviour : MonoBehaviour
     }
     private void OnNotifyHit(MovelistManager.HitData hitData)
     {
-        bool hitByHuman;
+        bool retargetToAttacker;
         if (hitData.hitByWho == null || character.IsGrabbingAGirl)
         {
-            hitByHuman = false;
+            retargetToAttacker = false;
         }
         else if (hitData.hitByWho.IsHumanPlayer)
         {
-            hitByHuman = true;
+            retargetToAttacker = true;
         }
         else if (character.IsBigBoss && currentTarget != null && currentTarget.IsHumanPlayer)
         {
-            hitByHuman = (Random.Range(0, 1000) % 4 == 0);
+            retargetToAttacker = (Random.Range(0, 1000) % 4 == 0);
         }
         else if (hitData.hitByWho.IsBigBoss)
         {
-            hitByHuman = (Random.Range(0, 1000) % 4 == 0);
+            retargetToAttacker = (Random.Range(0, 1000) % 4 == 0);
         }
         else
         {
-            hitByHuman = true;
+            retargetToAttacker = true;
         }
 
 
         if (character.IsDead)
             return;
-        if (hitByHuman && hitData.hitByWho.GetComponent<Target>() != currentTarget)
+        if (retargetToAttacker && hitData.hitByWho.GetComponent<Target>() != currentTarget)
         {
 
 
@@ -318,7 +318,7 @@ public class NPC_AI_Behaviour : MonoBehaviour
         {
             if (currentTarget != null)
             {
-                bool playerIsattackingMe = npcsManager.CanAttackPlayer(character);
+                bool canAttackPlayer = npcsManager.CanAttackPlayer(character);
                 bool block = false;
                 if (currentTarget.IsACharacter && !character.IsGrabbingSomething)
                 {
@@ -327,7 +327,7 @@ public class NPC_AI_Behaviour : MonoBehaviour
 
                         if (character.IsBlocker && elapsedTime - lastExitBlockTime > 5)
                         {
-                            if (Random.Range(0, 1000) % 3 == 0 || !playerIsattackingMe)
+                            if (Random.Range(0, 1000) % 3 == 0 || !canAttackPlayer)
                             {
                                 block = (Random.Range(0, 1000) % 2) == 0;
                             }
@@ -357,7 +357,7 @@ public class NPC_AI_Behaviour : MonoBehaviour
                     }
                     if (currentTarget.IsHumanPlayer)
                     {
-                        attack = (playerIsattackingMe || character.IsGrabbingSomething) && !mustGetCloserBeforeAttack;
+                        attack = (canAttackPlayer || character.IsGrabbingSomething) && !mustGetCloserBeforeAttack;
 
                     }
                     else if (!currentTarget.IsACharacter)
@@ -1122,13 +1122,13 @@ public class NPC_AI_Behaviour : MonoBehaviour
             character.transform.SendMessage("OnStartEntrance", SendMessageOptions.DontRequireReceiver);
             Physics.IgnoreCollision(npcAIComp.collider, GameObject.FindGameObjectWithTag("Wall_top").collider, true);
             Physics.IgnoreCollision(npcAIComp.collider, GameObject.FindGameObjectWithTag("Wall_bottom").collider, true);
-            int namePosition = 0;
+            int entranceIndex = 0;
             foreach(Character npcInList in npcAIComp.npcsManager.ActiveNpcs)
             {
                 if (npcInList.IsEntrance && npcInList != character)
-                    ++namePosition;
+                    ++entranceIndex;
             }
-            switch(namePosition)
+            switch(entranceIndex)
             {
                 case 0: npcAIComp.transform.position = npcAIComp.npcsManager.EntrancePositionsData.entranceDoorCenter; break;
                 case 1: npcAIComp.transform.position = npcAIComp.npcsManager.EntrancePositionsData.entranceDoorLeft; break;
